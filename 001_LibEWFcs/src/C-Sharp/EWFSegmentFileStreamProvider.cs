@@ -1,6 +1,5 @@
 using System.IO;
 using System.Runtime.CompilerServices;
-using ICSharpCode.SharpZipLib.Checksums;
 using ICSharpCode.SharpZipLib.Zip.Compression;
 
 namespace QUABEVIK.Libewfcs

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
-using ICSharpCode.SharpZipLib.Checksums;
 
 namespace QUABEVIK.Libewfcs
 {

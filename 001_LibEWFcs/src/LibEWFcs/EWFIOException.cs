@@ -15,6 +15,23 @@ namespace QUABEVIK.Libewfcs
         public readonly byte[] Bytes;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public EWFIOException(string message, string file, long address, byte[] bytes, int offset, int count)
+            : base(DumpBytes(message + " in file " + file + " at address " + address, CopyBytes(bytes, offset, count), count))
+        {
+            File = file;
+            Address = address;
+            Bytes = CopyBytes(bytes, offset, count);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static byte[] CopyBytes(byte[] bytes, int offset, int count)
+        {
+            byte[] copy = new byte[count];
+            Array.Copy(bytes, offset, copy, 0, count);
+            return copy;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string DumpBytes(string message, byte[] bytes, int maxCount)
         {
             StringBuilder stringBuilder = new StringBuilder();

@@ -96,7 +96,7 @@ namespace QUABEVIK.Libewfcs
                 int headChunkReadCount = this.ewfChunkReader.ReadChunk(headChunkIndex, tempBytes, 0);
                 int availableBytesInHeadChunk = headChunkReadCount - remainingChunkOffset;
                 int copyCount = (availableBytesInHeadChunk > count) ? count : availableBytesInHeadChunk;
-                Array.Copy(tempBytes, remainingChunkOffset, buffer, bufferIndex, copyCount);
+                Array.Copy(tempBytes, remainingChunkOffset, buffer, offset + bufferIndex, copyCount);
                 bufferIndex = copyCount;
             }
 
@@ -111,12 +111,12 @@ namespace QUABEVIK.Libewfcs
                     int availableBytesInChunk = count - bufferIndex;
                     int copyCount = (availableBytesInChunk > partialReadCount) ? partialReadCount : availableBytesInChunk;
 
-                    Array.Copy(tempBytes, 0, buffer, bufferIndex, copyCount);
+                    Array.Copy(tempBytes, 0, buffer, offset + bufferIndex, copyCount);
                     bufferIndex += copyCount;
                 }
                 else
                 {
-                    int readCount = this.ewfChunkReader.ReadChunk(chunkIndex, buffer, bufferIndex);
+                    int readCount = this.ewfChunkReader.ReadChunk(chunkIndex, buffer, offset + bufferIndex);
                     bufferIndex += readCount;
                 }
             }
