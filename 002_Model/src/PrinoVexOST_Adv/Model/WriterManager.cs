@@ -516,6 +516,7 @@ namespace RalvoVik.Model
                         type = "Sticky Note";
                         break;
                 }
+                UserInput.FailedReportList.Add(new FailedReport { FolderPath = p_objItemInfo.FolderPath, Type = type, Subject = p_objItemInfo.Subject });
             }
             catch (Exception ex)
             {

@@ -1,0 +1,20 @@
+namespace RalvoVik.Classes
+{
+    /// <summary>
+    /// One row of the final report (per mailbox) or of the folder report (per folder).
+    /// </summary>
+    public class ReportClass
+    {
+        public string SourcePath;
+        public string Destination;
+        public string FolderPath;
+        public string AllCount;
+        public string MailCount;
+        public string ContactCount;
+        public string CalendarCunnt;
+        public string TaskCount;
+        public string NoteCount;
+        public string jornalCount;
+        public string FailedCount;
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the maker's Logger library: the program only creates an ExceptionLogger and logs through log4net.
+namespace Logger
+{
+    public class ExceptionLogger
+    {
+        public readonly string ClassName;
+
+        public ExceptionLogger(string p_strClassName)
+        {
+            ClassName = p_strClassName;
+        }
+    }
+}
