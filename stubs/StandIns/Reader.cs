@@ -51,6 +51,7 @@ namespace CDT.Reader
                 l_objFolder.m_folderPath = "\\" + l_strMailboxName + "\\" + l_objStoreFolder.Path + "\\";
                 l_objFolder.m_strMailboxName = l_strMailboxName;
                 l_objFolder.m_objFolderID.m_strFolderID = (++l_iFolderIndex).ToString();
+                string l_strFolderPath = l_objFolder.m_folderPath; // the program may change m_folderPath
                 if (m_bStop)
                     return;
                 OnFolderFound?.Invoke(l_objFolder);
@@ -58,11 +59,11 @@ namespace CDT.Reader
                 int l_iItemIndex = 0;
                 foreach (GenericMessageItem l_objItem in l_objStoreFolder.Items)
                 {
-                    l_objItem.FolderPath = l_objFolder.m_folderPath;
+                    l_objItem.FolderPath = l_strFolderPath;
                     Mail l_objMail = l_objItem as Mail;
                     if (l_objMail != null)
                     {
-                        l_objMail.m_strFolderPath = l_objFolder.m_folderPath;
+                        l_objMail.m_strFolderPath = l_strFolderPath;
                         l_objMail.m_objMail_ID.m_objFolderID.m_strFolderID = l_objFolder.m_objFolderID.m_strFolderID;
                         l_objMail.m_strEMLFilePath = Path.Combine(l_strTempFolder, l_iFolderIndex + "_" + (++l_iItemIndex) + ".eml");
                     }

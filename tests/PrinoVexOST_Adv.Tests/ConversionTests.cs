@@ -24,7 +24,6 @@ namespace PrinoVexOST_Adv.Tests
         public ConversionTests()
         {
             output = Path.Combine(directory, "out");
-            log4net.Config.BasicConfigurator.Configure();
             Directory.CreateDirectory(output);
         }
 
@@ -119,6 +118,199 @@ namespace PrinoVexOST_Adv.Tests
             Assert.Equal(JoinedPst, files[0]);
             Assert.Equal(mails.Select(m => m.Subject), files.SelectMany(f => Folders(f).Values.SelectMany(i => i)).Select(i => i.Subject));
             Assert.Equal(Path.GetFullPath(files.Last()), Path.GetFullPath(form.m_objBatchOSTManager.m_objWriterManager.m_strDestPstPath));
+        }
+
+        [Fact]
+        public void MergeJoinsTheSameFoldersOfAllSourcesIntoTheNamedPst()
+        {
+            var first = WriteStore("A.ost", (Inbox, new GenericMessageItem[] { NewMail("From A") }), (Contacts, new GenericMessageItem[] { NewContact("Bob", "bob@example.com") }));
+            var second = WriteStore("B.ost", (Inbox, new GenericMessageItem[] { NewMail("From B") }));
+            File.WriteAllText(Path.Combine(output, "Merged.pst"), "");
+            Configure = f => f.m_txtPstName.Text = "Merged";
+
+            Run("PST", "Merge", first, second);
+
+            var merged = Path.Combine(output, "Merged(1).pst");
+            Assert.Equal(merged, form.m_objBatchOSTManager.m_objWriterManager.m_strDestPstPath.Replace('\\', '/'));
+            var folders = Folders(merged);
+            Assert.Equal(new[] { "Inbox", "Contacts" }, folders.Keys);
+            Assert.Equal(new[] { "From A", "From B" }, folders["Inbox"].Select(i => i.Subject));
+        }
+
+        [Fact]
+        public void MergeContactsKeepsOneCopyAndListsTheDuplicate()
+        {
+            var first = WriteStore("A.ost", (Contacts, new GenericMessageItem[] { NewContact("Bob", "bob@example.com"), NewMail("Not a contact") }));
+            var second = WriteStore("B.ost", (Contacts, new GenericMessageItem[] { NewContact("Bob", "bob@example.com"), NewContact("Eve", "eve@example.com") }));
+
+            Run("PST", "Merge contacts", first, second);
+
+            var folders = Folders(Path.Combine(output, "MergedPST.pst"));
+            Assert.Equal(new[] { "Contacts" }, folders.Keys);
+            Assert.Equal(new[] { "Bob Stone", "Eve Stone" }, folders["Contacts"].Select(i => i.Subject));
+            var duplicates = File.ReadAllLines(Directory.GetFiles(output, "DuplicateItems_*.csv").Single());
+            Assert.Equal(2, duplicates.Length);
+            Assert.StartsWith(second + ",\\B.ost\\" + Contacts + "\\,Bob Stone", duplicates[1]);
+        }
+
+        [Fact]
+        public void RemoveDuplicatesInJoinWritesARepeatedMailOnce()
+        {
+            var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Twice"), NewMail("Twice"), NewMail("Once") }));
+            Configure = f => f.chkBox_RemoveDuplicates.Checked = true;
+
+            Run("PST", "Join", source);
+
+            Assert.Equal(new[] { "Twice", "Once" }, Folders(JoinedPst)["Test.ost\\" + Inbox].Select(i => i.Subject));
+            Assert.Equal(2, form.m_gridMailboxes.Rows[0].Cells[1].Value);
+            Assert.Equal(1, form.m_gridMailboxes.Rows[0].Cells[2].Value);
+        }
+
+        [Fact]
+        public void PdfExportNamesFilesByTheNamingConvention()
+        {
+            var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Quarterly report", "Line one\nLine (two)") }));
+            Configure = f => f.m_cmbNamingConvention.SelectedIndex = 6; // YYYYMMDDHHMMSS
+
+            Run("PDF", "Join", source);
+
+            var pdf = File.ReadAllText(Path.Combine(output, "Test", "Top of Outlook data file", "Inbox", "2024_5_17_Quarterly report.pdf"), Encoding.GetEncoding(1252));
+            Assert.StartsWith("%PDF-1.4", pdf);
+            Assert.Contains("/BaseFont /Helvetica", pdf);
+            Assert.Contains("/MediaBox [0 0 842 595]", pdf);
+            Assert.Contains("(Subject: Quarterly report) Tj", pdf);
+            Assert.Contains("(Line \\(two\\)) Tj", pdf);
+            Assert.EndsWith("%%EOF\n", pdf);
+        }
+
+        [Fact]
+        public void MsgExportWritesMsgFilesWithTheSubject()
+        {
+            var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Quarterly report"), new NoteItem { Body = "not a mail" } }));
+
+            Run("MSG", "Join", source);
+
+            var files = Directory.GetFiles(Path.Combine(output, "Test", "Top of Outlook data file", "Inbox"));
+            Assert.Equal(new[] { "Quarterly report.msg" }, files.Select(Path.GetFileName));
+            var bytes = File.ReadAllBytes(files[0]);
+            Assert.Equal(new byte[] { 0xD0, 0xCF, 0x11, 0xE0 }, bytes.Take(4));
+            Assert.Contains("Quarterly report", Encoding.Unicode.GetString(bytes));
+        }
+
+        [Fact]
+        public void ReportsListMailboxesFoldersAndFailedItems()
+        {
+            var longSubject = new string('s', 300);
+            var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Short"), NewMail(longSubject) }), (Contacts, new GenericMessageItem[0]));
+
+            Run("PDF", "Join", source);
+
+            var reports = Path.Combine(output, "Report");
+            var final = File.ReadAllText(Directory.GetFiles(reports, "FinalReport_*.csv").Single()).Split('\r');
+            Assert.Equal("Source User,Destination User,TotalSuccessCount,Mail Count,Contact Count,Calendar Count,Task Count,Note Count,Jornal Count,Fail Count,", final[0]);
+            Assert.Equal(directory + "\\Test.ost," + output + "\\Test,1,1,0,0,0,0,0,1,", final[1]);
+            var folders = File.ReadAllText(Directory.GetFiles(Path.Combine(reports, "SuccessReport"), "Test_*.csv").Single()).Split('\r');
+            Assert.Equal("\\Test.ost\\" + Inbox + "\\,1,1,0,0,0,0,0,1,", folders[1]);
+            Assert.Equal("\\Test.ost\\" + Contacts + "\\,0,0,0,0,0,0,0,0,", folders[2]);
+            var failed = File.ReadAllText(Directory.GetFiles(Path.Combine(reports, "Fail Report"), "Test_*.csv").Single()).Split('\r');
+            Assert.Equal("Folder Path,Category Type,Subject,", failed[0]);
+            Assert.Equal("\\Test.ost\\" + Inbox + "\\,Mail," + longSubject + ",", failed[1]);
+        }
+
+        [Theory]
+        [InlineData(0, "Quarterly report", "Quarterly report")]
+        [InlineData(0, "", "NO SUBJECT")]
+        [InlineData(1, "Quarterly report", "Quarterly report_17_5_2024")]
+        [InlineData(2, "Quarterly report", "Ann Lee_Quarterly report_2024_5_17")]
+        [InlineData(3, "Quarterly report", "17_5_2024_Ann Lee_Quarterly report")]
+        [InlineData(4, "Quarterly report", "2024_5_17_Ann Lee_Quarterly report")]
+        [InlineData(5, "Quarterly report", "5_17_2024_Quarterly report_Ann Lee")]
+        [InlineData(7, "Quarterly report", "1")]
+        public void NamingConventionsNameTheExportedFile(int convention, string subject, string expected)
+        {
+            var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail(subject) }));
+            Configure = f => f.m_cmbNamingConvention.SelectedIndex = convention;
+
+            Run("PDF", "Join", source);
+
+            var files = Directory.GetFiles(Path.Combine(output, "Test", "Top of Outlook data file", "Inbox"));
+            Assert.Equal(new[] { expected + ".pdf" }, files.Select(Path.GetFileName));
+        }
+
+        [Fact]
+        public void DuplicateCriteriaDecideWhichMailsAreDuplicates()
+        {
+            var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Same", "First body"), NewMail("Same", "Second body") }));
+            Configure = f => f.chkBox_RemoveDuplicates.Checked = true;
+
+            Run("PST", "Join", source);
+            Assert.Equal(2, Folders(JoinedPst)["Test.ost\\" + Inbox].Count);
+
+            MessageClass.Mail_body = false;
+            try
+            {
+                Run("PST", "Join", source);
+            }
+            finally
+            {
+                MessageClass.Mail_body = true;
+            }
+            Assert.Single(Folders(Path.Combine(output, "PrinoVex OST Splitter(1)", "SplitOSTFile.pst"))["Test.ost\\" + Inbox]);
+        }
+
+        [Fact]
+        public void MergeRemovesDuplicatesByFolderThenByMailCriteria()
+        {
+            var first = WriteStore("A.ost", (Inbox, new GenericMessageItem[] { NewMail("Report") }));
+            var second = WriteStore("B.ost", (Inbox, new GenericMessageItem[] { NewMail("Report") }), ("Top of Outlook data file\\Sent", new GenericMessageItem[] { NewMail("Report") }));
+            Configure = f => f.chkBox_RemoveDuplicates.Checked = true;
+
+            Run("PST", "Merge", first, second);
+
+            var folders = Folders(Path.Combine(output, "MergedPST.pst"));
+            Assert.Single(folders["Inbox"]);
+            // the copy in another folder is no duplicate by the merge key, but by the mail criteria
+            Assert.Empty(folders["Sent"]);
+            var duplicates = File.ReadAllLines(Directory.GetFiles(output, "DuplicateItems_*.csv").Single());
+            Assert.Equal(new[] { "Source File,Folder,Subject,Sender", second + ",\\Inbox\\,Report,ann@example.com" }, duplicates);
+        }
+
+        [Fact]
+        public void MergedPstNamesAreCleanedShortenedAndMadeUnique()
+        {
+            form = new MainForm();
+            form.radioButtonMerge.Checked = true;
+            MainForm.m_strfoldrPath = output;
+            var writerManager = form.m_objBatchOSTManager.m_objWriterManager;
+
+            form.m_strnwPSTUsername = "Q1/Q2";
+            writerManager.mergePst();
+            Assert.Equal(output + "\\Q1_Q2.pst", writerManager.m_strDestPstPath);
+
+            File.WriteAllText(Path.Combine(output, "Q1_Q2.pst"), "");
+            File.WriteAllText(Path.Combine(output, "Q1_Q2(1).pst"), "");
+            writerManager.mergePst();
+            Assert.Equal(Path.Combine(output, "Q1_Q2(2).pst"), writerManager.m_strDestPstPath);
+            Assert.Equal("Q1_Q2(2).pst", writerManager.m_strDestPstName);
+
+            form.m_strnwPSTUsername = new string('n', 300);
+            writerManager.mergePst();
+            Assert.Equal(output + "\\" + new string('n', 240 - output.Length) + ".pst", writerManager.m_strDestPstPath);
+        }
+
+        [Fact]
+        public void LongPathsGoToACounterInTheBrasatroFolder()
+        {
+            form = new MainForm();
+            var writerManager = form.m_objBatchOSTManager.m_objWriterManager;
+
+            Assert.Equal("Quarterly report", writerManager.CheckIfFilePathIsLong(output + "\\Inbox\\", output, "Quarterly report"));
+
+            var longFolder = output + "\\" + new string('f', 260) + "\\";
+            Assert.Equal("1", writerManager.CheckIfFilePathIsLong(longFolder, output, "Quarterly report"));
+            Assert.True(Directory.Exists(Path.Combine(output, "BRASATRO")));
+            File.WriteAllText(Path.Combine(output, "BRASATRO", "1.pdf"), "");
+            Assert.Equal("2", writerManager.CheckIfFilePathIsLong(longFolder, output, "Quarterly report"));
         }
     }
 }
