@@ -86,6 +86,7 @@ namespace RalvoVik
             m_numSplitSizeMB.Minimum = 1;
             m_numSplitSizeMB.Maximum = 1024 * 1024;
             m_numSplitSizeMB.Value = 1024;
+            m_numSplitSizeMB.Width = 70;
             FlowLayoutPanel l_objOptions = new FlowLayoutPanel();
             l_objOptions.Controls.AddRange(new Control[] { chkBox_RemoveDuplicates, m_chkSplit, m_numSplitSizeMB });
             AddRow("PST options:", 160, l_objOptions, null);
@@ -118,6 +119,11 @@ namespace RalvoVik
             l_objLabel.Text = p_strLabel;
             l_objLabel.SetBounds(10, p_iTop + 3, 200, 20);
             p_objControl.SetBounds(210, p_iTop, 320, 26);
+            foreach (Control l_objChild in p_objControl.Controls)
+            {
+                if (l_objChild is ButtonBase)
+                    l_objChild.AutoSize = true;
+            }
             Controls.Add(l_objLabel);
             Controls.Add(p_objControl);
             if (p_objButton != null)
