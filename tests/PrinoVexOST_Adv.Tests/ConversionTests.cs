@@ -59,12 +59,16 @@ namespace PrinoVexOST_Adv.Tests
             return path;
         }
 
-        private static string Inbox = "Top of Outlook data file\\Inbox";
-        private static string Contacts = "Top of Outlook data file\\Contacts";
+        private const string Inbox = "Top of Outlook data file\\Inbox";
+        private const string Contacts = "Top of Outlook data file\\Contacts";
+
+        // Options a test sets on the main window before its run.
+        private Action<MainForm> Configure;
 
         // Sets the main window as a user would and runs the conversion.
         private void Run(string exportType, string mode, params string[] sources)
         {
+            form?.Dispose();
             form = new MainForm();
             form.Show();
             form.m_txtSourcePath.Text = string.Join(";", sources);
@@ -74,8 +78,6 @@ namespace PrinoVexOST_Adv.Tests
             Configure?.Invoke(form);
             form.m_objBatchOSTManager.StartProcess();
         }
-
-        private Action<MainForm> Configure;
 
         private static Dictionary<string, List<GenericMessageItem>> Folders(string pst)
         {
