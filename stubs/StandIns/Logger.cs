@@ -3,11 +3,8 @@ namespace Logger
 {
     public class ExceptionLogger
     {
-        public readonly string ClassName;
-
         public ExceptionLogger(string p_strClassName)
         {
-            ClassName = p_strClassName;
         }
     }
 }

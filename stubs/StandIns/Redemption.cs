@@ -8,7 +8,6 @@ namespace Redemption
 
     public class RDOPstStore
     {
-        public string PstPath;
     }
 
     public class RDOSession
@@ -16,9 +15,7 @@ namespace Redemption
         public RDOPstStore LogonPstStore(string p_strPath, rdoStoreType p_objFormat, string p_strDisplayName, object p_objPassword, object p_objEncryption)
         {
             File.Create(p_strPath).Dispose();
-            RDOPstStore l_objStore = new RDOPstStore();
-            l_objStore.PstPath = p_strPath;
-            return l_objStore;
+            return new RDOPstStore();
         }
     }
 }
