@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Linq;
 using CDT.SysMessagingItems;
-using CDT.Writer;
 using CDT.Writer.SysWriterCommon;
 using MsgKit;
 

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using CDT.SysMessagingItems;
-using CDT.Writer;
 using CDT.Writer.SysWriterCommon;
 
 namespace PAW

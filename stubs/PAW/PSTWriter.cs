@@ -4,7 +4,6 @@
 using System.IO;
 using CDT.Reader;
 using CDT.SysMessagingItems;
-using CDT.Writer;
 using CDT.Writer.SysWriterCommon;
 
 namespace PAW

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using CDT.MailExaminerCommon;
 using CDT.Reader;
 using CDT.SysMessagingItems;
-using CDT.Writer;
 using CDT.Writer.SysWriterCommon;
 using log4net;
 using RalvoVik.Classes;
