@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Windows.Forms;
 using CDT.Reader;
 using CDT.SysMessagingItems;
 using RalvoVik;
@@ -65,12 +66,14 @@ namespace PrinoVexOST_Adv.Tests
         // Options a test sets on the main window before its run.
         private Action<MainForm> Configure;
 
-        // Sets the main window as a user would and runs the conversion.
+        // Sets the main window as a user would and runs the conversion; later runs of a test use the same window.
         private void Run(string exportType, string mode, params string[] sources)
         {
-            form?.Dispose();
-            form = new MainForm();
-            form.Show();
+            if (form == null)
+            {
+                form = new MainForm();
+                form.Show();
+            }
             form.m_txtSourcePath.Text = string.Join(";", sources);
             form.m_txtDestinationPath.Text = output;
             form.m_cmbExportType.SelectedItem = exportType;
@@ -86,24 +89,51 @@ namespace PrinoVexOST_Adv.Tests
 
         private string JoinedPst => Path.Combine(output, "PrinoVex OST Splitter", "SplitOSTFile.pst");
 
-        [Fact]
-        public void JoinWritesEveryItemTypeIntoTheSameFolders()
+        // A store Test.ost with an item of every type in two folders.
+        private string WriteStoreOfEveryType()
         {
-            var source = WriteStore("Test.ost",
+            return WriteStore("Test.ost",
                 (Inbox, new GenericMessageItem[] { NewMail("Quarterly report"), new AppointmentItem { Subject = "Meeting" }, new TaskItem { Subject = "Task" }, new NoteItem { Body = "Note" } }),
                 (Contacts, new GenericMessageItem[] { NewContact("Bob", "bob@example.com"), new JournalItem { Subject = "Call" },
                     new DistListItem { Subject = "Team", DLName = "Team", Members = { new DistListEntry { Name = "Bob", EmailID = "bob@example.com" } } } }));
+        }
+
+        private static void AssertEveryItemType(Dictionary<string, List<GenericMessageItem>> folders)
+        {
+            Assert.Equal(new[] { "Mail", "AppointmentItem", "TaskItem", "NoteItem" }, folders["Test.ost\\" + Inbox].Select(i => i.GetType().Name));
+            Assert.Equal(new[] { "ContactItem", "JournalItem", "DistListItem" }, folders["Test.ost\\" + Contacts].Select(i => i.GetType().Name));
+        }
+
+        [Fact]
+        public void JoinWritesEveryItemTypeIntoTheSameFolders()
+        {
+            var source = WriteStoreOfEveryType();
 
             Run("PST", "Join", source);
 
             var folders = Folders(JoinedPst);
-            Assert.Equal(new[] { "Mail", "AppointmentItem", "TaskItem", "NoteItem" }, folders["Test.ost\\" + Inbox].Select(i => i.GetType().Name));
-            Assert.Equal(new[] { "ContactItem", "JournalItem", "DistListItem" }, folders["Test.ost\\" + Contacts].Select(i => i.GetType().Name));
+            AssertEveryItemType(folders);
             Assert.Equal("Quarterly report", folders["Test.ost\\" + Inbox][0].Subject);
             Assert.Equal("bob@example.com", ((DistListItem)folders["Test.ost\\" + Contacts][2]).Members[0].EmailID);
             Assert.Equal("Test.ost", form.m_gridMailboxes.Rows[0].Cells[0].Value);
             Assert.Equal(7, form.m_gridMailboxes.Rows[0].Cells[1].Value);
             Assert.Equal("Completed", form.m_gridMailboxes.Rows[0].Cells[3].Value);
+        }
+
+        [Fact]
+        public void JoinAfterMergeContactsInTheSameWindowWritesEveryItemTypeAndShowsItsOwnRows()
+        {
+            var first = WriteStoreOfEveryType();
+            var second = WriteStore("Other.pst", (Contacts, new GenericMessageItem[] { NewContact("Bob", "bob@example.com") }));
+
+            Run("PST", "Merge contacts", first, second);
+            Run("PST", "Join", first, second);
+
+            // the reports of Merge contacts are in "PrinoVex OST Splitter"
+            AssertEveryItemType(Folders(Path.Combine(output, "PrinoVex OST Splitter(1)", "SplitOSTFile.pst")));
+            var rows = form.m_gridMailboxes.Rows.Cast<DataGridViewRow>();
+            Assert.Equal(new object[] { "Test.ost", "Other.pst" }, rows.Select(r => r.Cells[0].Value));
+            Assert.Equal(new object[] { 7, 1 }, rows.Select(r => r.Cells[1].Value));
         }
 
         [Fact]
@@ -204,17 +234,21 @@ namespace PrinoVexOST_Adv.Tests
         {
             var longSubject = new string('s', 300);
             var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Short"), NewMail(longSubject) }), (Contacts, new GenericMessageItem[0]));
+            var other = WriteStore("Other.pst", (Inbox, new GenericMessageItem[] { NewMail("Other") }));
 
-            Run("PDF", "Join", source);
+            Run("PDF", "Join", source, other);
 
             var reports = Path.Combine(output, "Report");
             var final = File.ReadAllText(Directory.GetFiles(reports, "FinalReport_*.csv").Single()).Split('\r');
             Assert.Equal("Source User,Destination User,TotalSuccessCount,Mail Count,Contact Count,Calendar Count,Task Count,Note Count,Jornal Count,Fail Count,", final[0]);
             Assert.Equal(directory + "\\Test.ost," + output + "\\Test,1,1,0,0,0,0,0,1,", final[1]);
+            Assert.Equal(directory + "\\Other.pst," + output + "\\Other,1,1,0,0,0,0,0,0,", final[2]);
             var folders = File.ReadAllText(Directory.GetFiles(Path.Combine(reports, "SuccessReport"), "Test_*.csv").Single()).Split('\r');
             Assert.Equal("\\Test.ost\\" + Inbox + "\\,1,1,0,0,0,0,0,1,", folders[1]);
             Assert.Equal("\\Test.ost\\" + Contacts + "\\,0,0,0,0,0,0,0,0,", folders[2]);
-            var failed = File.ReadAllText(Directory.GetFiles(Path.Combine(reports, "Fail Report"), "Test_*.csv").Single()).Split('\r');
+            var failReport = Directory.GetFiles(Path.Combine(reports, "Fail Report")).Single();
+            Assert.StartsWith("Test_", Path.GetFileName(failReport));
+            var failed = File.ReadAllText(failReport).Split('\r');
             Assert.Equal("Folder Path,Category Type,Subject,", failed[0]);
             Assert.Equal("\\Test.ost\\" + Inbox + "\\,Mail," + longSubject + ",", failed[1]);
         }

@@ -86,10 +86,9 @@ namespace RalvoVik
             m_numSplitSizeMB.Minimum = 1;
             m_numSplitSizeMB.Maximum = 1024 * 1024;
             m_numSplitSizeMB.Value = 1024;
-            m_numSplitSizeMB.Width = 70;
             FlowLayoutPanel l_objOptions = new FlowLayoutPanel();
-            l_objOptions.Controls.AddRange(new Control[] { chkBox_RemoveDuplicates, m_chkSplit, m_numSplitSizeMB });
-            AddRow("PST options:", 160, l_objOptions, null);
+            l_objOptions.Controls.AddRange(new Control[] { chkBox_RemoveDuplicates, m_chkSplit });
+            AddRow("PST options:", 160, l_objOptions, m_numSplitSizeMB);
             AddRow("Name of the merged PST:", 190, m_txtPstName, null);
 
             m_btnConvert.Text = "Convert";

@@ -70,8 +70,8 @@ namespace RalvoVik.Model
                 m_iSourceCount = l_arrSources.Length;
                 m_bStopped = false;
 
-                m_objWriterManager.resetToZero();
                 m_objWriterManager.m_DupItemsDataTable.Rows.Clear();
+                OnForm(() => { m_objMainForm.m_gridMailboxes.Rows.Clear(); m_objMainForm.m_progressBar.Value = 0; });
                 Directory.CreateDirectory(l_strDestPath);
                 Directory.CreateDirectory(MessageClass.TempPath);
                 UserInput.DestinationPath = l_strDestPath;
@@ -111,6 +111,7 @@ namespace RalvoVik.Model
                     m_strCurrentFolderPath = null;
                     m_FolderList.Clear();
                     m_FolderInfo.Clear();
+                    m_objWriterManager.resetToZero();
 
                     m_objReader = m_objReaderManager.GetReader(m_SrcPath);
                     m_objReader.OnMailBoxFound += Reader_OnMailBoxFound;
@@ -129,11 +130,11 @@ namespace RalvoVik.Model
 
                     m_objWriterManager.AddReportRecord();
                     m_objWriterManager.CreateFolderReport();
+                    m_objWriterManager.CreateFailedReport();
                     SetGridCell(m_objWriterManager.m_MailBoxName, 3, m_bStopped ? "Stopped" : "Completed");
                 }
 
                 m_objWriterManager.CreateReport();
-                m_objWriterManager.CreateFailedReport();
                 m_objWriterManager.ResetPercentage();
             }
             catch (Exception Ex)
@@ -142,8 +143,15 @@ namespace RalvoVik.Model
             }
             finally
             {
-                if (MainForm.m_strmwrFile != null)
-                    MainForm.m_strmwrFile.Close();
+                try
+                {
+                    if (MainForm.m_strmwrFile != null)
+                        MainForm.m_strmwrFile.Close();
+                }
+                catch (Exception Ex)
+                {
+                    m_objLogFile.Error(CLASS_NAME + " ->" + FunctionName + " closing the duplicates file", Ex);
+                }
                 MainForm.m_strmwrFile = null;
             }
         }

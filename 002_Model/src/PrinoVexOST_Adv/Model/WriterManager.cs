@@ -4154,6 +4154,7 @@ year + "_" + month + "_" + day;
             try
             {
                 // (Join save all data in one pst) (Merge save data as per date wise)
+                m_bIsMerge = m_bMergeContacts = false;
                 if (m_objMainForm.radioButtonJoin.Checked)
                 {
                     m_bIsMerge = false;
