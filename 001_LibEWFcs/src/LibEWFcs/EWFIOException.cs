@@ -16,11 +16,17 @@ namespace QUABEVIK.Libewfcs
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public EWFIOException(string message, string file, long address, byte[] bytes, int offset, int count)
-            : base(DumpBytes(message + " in file " + file + " at address " + address, CopyBytes(bytes, offset, count), count))
+            : this(message, file, address, CopyBytes(bytes, offset, count))
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private EWFIOException(string message, string file, long address, byte[] bytes)
+            : base(DumpBytes(message + " in file " + file + " at address " + address, bytes, bytes.Length))
         {
             File = file;
             Address = address;
-            Bytes = CopyBytes(bytes, offset, count);
+            Bytes = bytes;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
