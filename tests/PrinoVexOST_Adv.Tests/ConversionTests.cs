@@ -218,15 +218,16 @@ namespace PrinoVexOST_Adv.Tests
         [Fact]
         public void MsgExportWritesMsgFilesWithTheSubject()
         {
-            var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Quarterly report"), new NoteItem { Body = "not a mail" } }));
+            var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Quarterly report"), new NoteItem { Body = "not a mail" }, NewMail("Quarterly report", "Second body") }));
 
             Run("MSG", "Join", source);
 
-            var files = Directory.GetFiles(Path.Combine(output, "Test", "Top of Outlook data file", "Inbox"));
-            Assert.Equal(new[] { "Quarterly report.msg" }, files.Select(Path.GetFileName));
-            var bytes = File.ReadAllBytes(files[0]);
+            var files = Directory.GetFiles(Path.Combine(output, "Test", "Top of Outlook data file", "Inbox")).OrderBy(f => f, StringComparer.Ordinal).ToArray();
+            Assert.Equal(new[] { "Quarterly report(1).msg", "Quarterly report.msg" }, files.Select(Path.GetFileName));
+            var bytes = File.ReadAllBytes(files[1]);
             Assert.Equal(new byte[] { 0xD0, 0xCF, 0x11, 0xE0 }, bytes.Take(4));
             Assert.Contains("Quarterly report", Encoding.Unicode.GetString(bytes));
+            Assert.Contains("Second body", Encoding.Unicode.GetString(File.ReadAllBytes(files[0])));
         }
 
         [Fact]

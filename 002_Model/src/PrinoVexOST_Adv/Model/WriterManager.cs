@@ -1714,6 +1714,7 @@ namespace RalvoVik.Model
                     DestinationFilePath = DestinationFolderPath + DestinationFileNameWithoutExtension + "(" + cnt.ToString() + ").msg";
                     cnt++;
                 }
+                DestinationFileNameWithoutExtension = Path.GetFileNameWithoutExtension(DestinationFilePath);
 
 
                 objCreateParams.DestinationFileNameWithoutExtension = DestinationFileNameWithoutExtension;
