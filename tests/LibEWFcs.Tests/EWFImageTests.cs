@@ -108,6 +108,7 @@ namespace LibEWFcs.Tests
             Assert.Equal(50000, stream.Read(buffer, 10, 50000));
             Assert.True(data.Skip(100000).Take(50000).SequenceEqual(buffer.Skip(10)));
             Assert.Equal(150000, stream.Position);
+            Assert.Equal(data.Length - 10, stream.Seek(-10, SeekOrigin.End));
 
             stream.Seek(0, SeekOrigin.Begin);
             var copy = new MemoryStream();

@@ -54,7 +54,7 @@ namespace QUABEVIK.Libewfcs.StreamService {
                     position += offset;
                     break;
                 case SeekOrigin.End:
-                    position = length - offset;
+                    position = length + offset;
                     break;
                 default:
                     throw new ApplicationException ("Unsupported SeekOrigin");
