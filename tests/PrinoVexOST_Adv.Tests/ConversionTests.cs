@@ -188,25 +188,30 @@ namespace PrinoVexOST_Adv.Tests
         [Fact]
         public void RemoveDuplicatesInJoinWritesARepeatedMailOnce()
         {
-            var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Twice"), NewMail("Twice"), NewMail("Once") }));
+            var later = NewMail("Twice");
+            later.SentOn = later.SentOn.AddHours(2);
+            var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Twice"), NewMail("Twice"), NewMail("Once"), later }));
             Configure = f => f.chkBox_RemoveDuplicates.Checked = true;
 
             Run("PST", "Join", source);
 
-            Assert.Equal(new[] { "Twice", "Once" }, Folders(JoinedPst)["Test.ost\\" + Inbox].Select(i => i.Subject));
-            Assert.Equal(2, form.m_gridMailboxes.Rows[0].Cells[1].Value);
+            Assert.Equal(new[] { "Twice", "Once", "Twice" }, Folders(JoinedPst)["Test.ost\\" + Inbox].Select(i => i.Subject));
+            Assert.Equal(3, form.m_gridMailboxes.Rows[0].Cells[1].Value);
             Assert.Equal(1, form.m_gridMailboxes.Rows[0].Cells[2].Value);
         }
 
         [Fact]
         public void PdfExportNamesFilesByTheNamingConvention()
         {
-            var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Quarterly report", "Line one\nLine (two)") }));
+            var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Quarterly report", "Line one\nLine (two)"), NewMail("Quarterly report"), NewMail("Quarterly report") }));
             Configure = f => f.m_cmbNamingConvention.SelectedIndex = 6; // YYYYMMDDHHMMSS
 
             Run("PDF", "Join", source);
 
-            var pdf = File.ReadAllText(Path.Combine(output, "Test", "Top of Outlook data file", "Inbox", "2024_5_17_Quarterly report.pdf"), Encoding.GetEncoding(1252));
+            var folder = Path.Combine(output, "Test", "Top of Outlook data file", "Inbox");
+            Assert.Equal(new[] { "2024_5_17_Quarterly report(1).pdf", "2024_5_17_Quarterly report(2).pdf", "2024_5_17_Quarterly report.pdf" },
+                Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
+            var pdf = File.ReadAllText(Path.Combine(folder, "2024_5_17_Quarterly report.pdf"), Encoding.GetEncoding(1252));
             Assert.StartsWith("%PDF-1.4", pdf);
             Assert.Contains("/BaseFont /Helvetica", pdf);
             Assert.Contains("/MediaBox [0 0 842 595]", pdf);
@@ -233,7 +238,7 @@ namespace PrinoVexOST_Adv.Tests
         [Fact]
         public void ReportsListMailboxesFoldersAndFailedItems()
         {
-            var longSubject = new string('s', 300);
+            var longSubject = "Hello, " + new string('s', 300);
             var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Short"), NewMail(longSubject) }), (Contacts, new GenericMessageItem[0]));
             var other = WriteStore("Other.pst", (Inbox, new GenericMessageItem[] { NewMail("Other") }));
 
@@ -251,7 +256,7 @@ namespace PrinoVexOST_Adv.Tests
             Assert.StartsWith("Test_", Path.GetFileName(failReport));
             var failed = File.ReadAllText(failReport).Split('\r');
             Assert.Equal("Folder Path,Category Type,Subject,", failed[0]);
-            Assert.Equal("\\Test.ost\\" + Inbox + "\\,Mail," + longSubject + ",", failed[1]);
+            Assert.Equal("\\Test.ost\\" + Inbox + "\\,Mail,\"" + longSubject + "\",", failed[1]);
         }
 
         [Theory]
@@ -277,7 +282,7 @@ namespace PrinoVexOST_Adv.Tests
         [Fact]
         public void DuplicateCriteriaDecideWhichMailsAreDuplicates()
         {
-            var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Same", "First body"), NewMail("Same", "Second body") }));
+            var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Same", "Привет мир"), NewMail("Same", "Привет дом") }));
             Configure = f => f.chkBox_RemoveDuplicates.Checked = true;
 
             Run("PST", "Join", source);
@@ -293,6 +298,19 @@ namespace PrinoVexOST_Adv.Tests
                 MessageClass.Mail_body = true;
             }
             Assert.Single(Folders(Path.Combine(output, "PrinoVex OST Splitter(1)", "SplitOSTFile.pst"))["Test.ost\\" + Inbox]);
+
+            // only the subject counts, and the mails have none: no mail is a duplicate
+            var criteria = typeof(MessageClass).GetFields().Where(f => f.Name.StartsWith("Mail_") && f.Name != "Mail_Subject").ToList();
+            criteria.ForEach(f => f.SetValue(null, false));
+            try
+            {
+                Run("PST", "Join", WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("", "First"), NewMail("", "Second") })));
+            }
+            finally
+            {
+                criteria.ForEach(f => f.SetValue(null, true));
+            }
+            Assert.Equal(2, Folders(Path.Combine(output, "PrinoVex OST Splitter(2)", "SplitOSTFile.pst"))["Test.ost\\" + Inbox].Count);
         }
 
         [Fact]
@@ -333,6 +351,16 @@ namespace PrinoVexOST_Adv.Tests
             form.m_strnwPSTUsername = new string('n', 300);
             writerManager.mergePst();
             Assert.Equal(output + "\\" + new string('n', 240 - output.Length) + ".pst", writerManager.m_strDestPstPath);
+        }
+
+        [Fact]
+        public void GetWriterReportsAFailureAfterASuccess()
+        {
+            form = new MainForm();
+            var writerManager = form.m_objBatchOSTManager.m_objWriterManager;
+
+            Assert.True(writerManager.GetWriter("pdf", "Test.ost", output, "SUBJECT", 0));
+            Assert.False(writerManager.GetWriter("eml", "Test.ost", output, "SUBJECT", 0));
         }
 
         [Fact]

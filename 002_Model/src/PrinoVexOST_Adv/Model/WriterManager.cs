@@ -156,6 +156,7 @@ namespace RalvoVik.Model
 
             try
             {
+                m_IsWrtObj = m_IsWrtResult = false;
                 // Get WriterFactoryClass name from Xml file
                 m_objWriterParams = null;
                 m_objWriterParams = new CreateWriterParams();
@@ -277,6 +278,7 @@ namespace RalvoVik.Model
             CDT.WriterManager.WriterManager objWriterManager = new CDT.WriterManager.WriterManager();
             try
             {
+                m_IsWrtObj = m_IsWrtResult = false;
                 // Get WriterFactoryClass name from Xml file
                 m_objWriterParams = null;
                 m_objWriterParams = new CreateWriterParams();
@@ -1133,7 +1135,7 @@ namespace RalvoVik.Model
                 str += bcc;
             }
 
-            if (str.Equals("0"))
+            if (str.Equals("0") || str.Length == 0)
             {
                 return true;
             }
@@ -1230,7 +1232,7 @@ namespace RalvoVik.Model
                     strMonth = iMonth.ToString();
                 }
                 StringBuilder strbuild = new StringBuilder(100);
-                strbuild.AppendFormat("{0}-{1}-{2}", strYear, strMonth, strDay);
+                strbuild.AppendFormat("{0}-{1}-{2} {3}:{4}:{5}", strYear, strMonth, strDay, strHr, strMin, strSec);
                 strDate = strbuild.ToString();
             }
             catch (Exception e)
@@ -1302,7 +1304,7 @@ namespace RalvoVik.Model
                 CreateParams objCreateParams = new CreateParams();
                 DestinationFilePath = DestinationFolderPath + DestinationFileNameWithoutExtension + ".pdf";
 
-                if (File.Exists(DestinationFilePath))
+                while (File.Exists(DestinationFilePath))
                 {
                     DestinationFilePath = DestinationFolderPath + DestinationFileNameWithoutExtension + "(" + cnt.ToString() + ").pdf";
                     cnt++;
@@ -1609,6 +1611,7 @@ namespace RalvoVik.Model
             bool Flag = false;
             try
             {
+                m_PathChanged = false;
                 if (p_FilePath.Length > 250)
                 {
                     m_PathChanged = true;
@@ -4624,7 +4627,7 @@ year + "_" + month + "_" + day;
         private string createMD5Hash(string input)
         {
             MD5 md = MD5.Create();
-            byte[] bytes = Encoding.ASCII.GetBytes(input.ToLower());
+            byte[] bytes = Encoding.UTF8.GetBytes(input.ToLower());
 
             byte[] grabacaArray = md.ComputeHash(bytes);
             StringBuilder sb = new StringBuilder();
@@ -4972,7 +4975,7 @@ year + "_" + month + "_" + day;
                                 firstName = firstName.Replace(',', '_');
 
                         }
-                        MainForm.m_strmwrFile.WriteLine(m_objBatchOSTManager.m_SrcPath + "," + ObjContact.FoldePath + "," + ObjContact.Subject);
+                        MainForm.m_strmwrFile.WriteLine(m_objBatchOSTManager.m_SrcPath + "," + ObjContact.FoldePath.Replace(',', '_') + "," + ObjContact.Subject);
                         MainForm.m_strmwrFile.Flush();                        
                     }
                     catch (Exception ex)
@@ -5098,7 +5101,7 @@ year + "_" + month + "_" + day;
                                 str1 = str1.Replace(',', '_');
                             }
                         }
-                        MainForm.m_strmwrFile.WriteLine(m_objBatchOSTManager.m_SrcPath + "," + ObjDistList.FolderPath + "," + ObjDistList.DLName);
+                        MainForm.m_strmwrFile.WriteLine(m_objBatchOSTManager.m_SrcPath + "," + ObjDistList.FolderPath.Replace(',', '_') + "," + (ObjDistList.DLName ?? "").Replace(',', '_'));
                         MainForm.m_strmwrFile.Flush();                        
                     }
                     catch (Exception ex)
@@ -5322,7 +5325,10 @@ year + "_" + month + "_" + day;
                     stringBuilder_csv = new StringBuilder();
                 for (int i = 0; i < columns.Count; i++)
                 {
-                    stringBuilder_csv.Append(columns[i] + ",");
+                    string l_strValue = columns[i] ?? "";
+                    if (l_strValue.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
+                        l_strValue = "\"" + l_strValue.Replace("\"", "\"\"") + "\"";
+                    stringBuilder_csv.Append(l_strValue + ",");
                 }
 
                 stringBuilder_csv.Append("\r");
