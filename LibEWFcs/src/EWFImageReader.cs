@@ -24,7 +24,7 @@ namespace QUABEVIK.Libewfcs
 
         private readonly EWFChunkReader ewfChunkReader;
 
-        private readonly string firstSegmentname;
+        private readonly string firstSegmentName;
 
         private List<SectionPrefix> sectionPrefixArray = new List<SectionPrefix>();
 
@@ -42,12 +42,12 @@ namespace QUABEVIK.Libewfcs
             ewfSegmentFileReader = new EWFSegmentFileReader(ewfSegmentStreamProvider);
             ewfChunkReader = new EWFChunkReader(ewfSegmentFileReader, sectionPrefixArray);
 
-            // Note: Setup state to createList valid sectionPrefixArray
+            // Note: Setup state to load a valid sectionPrefixArray
             if (!ewfSegmentStreamProvider.IsValidFirstSegmentName(segmentName))
             {
                 throw new IOException("Invalid first EWF segment file name: " + segmentName);
             }
-            firstSegmentname = segmentName;
+            firstSegmentName = segmentName;
             LoadSectionPrefixArray();
 
             ChunkSize = ReadChunkSize();
@@ -130,14 +130,14 @@ namespace QUABEVIK.Libewfcs
         }
 
         /// <summary>
-        /// The Section Prefix list is small enough to createList in RAM.
+        /// The Section Prefix list is small enough to keep in RAM.
         /// If this turns out to be a problem store the prefix list 
         /// to a database file and access as needed.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void LoadSectionPrefixArray()
         {
-            string segmentName = firstSegmentname;
+            string segmentName = firstSegmentName;
             // Adjust start position for E01 segment prefix identifier, segment Number, and End Section Last
             long nextOffset = 13; // start after EVF/LVF header
             int previousChunkCount = 0;
@@ -219,7 +219,7 @@ namespace QUABEVIK.Libewfcs
             StringBuilder stringBuilder = new StringBuilder();
             string formatString = "{0:g}";
             stringBuilder.Append("EWF segment file name: ");
-            stringBuilder.Append(firstSegmentname); // First segment name
+            stringBuilder.Append(firstSegmentName); // First segment name
             stringBuilder.Append("\n");
             stringBuilder.Append("Image size: ");
             stringBuilder.AppendFormat(formatString, ImageSize);

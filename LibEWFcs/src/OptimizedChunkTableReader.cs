@@ -7,7 +7,7 @@ namespace QUABEVIK.Libewfcs
 {
     internal class OptimizedChunkTableReader 
     {
-        private const uint IsComressedMask = 0x80000000;
+        private const uint IsCompressedMask = 0x80000000;
         private const int ChunkTableOffsetEntrySize = 4;
         private const int SectionDataSize = 100;
 
@@ -25,7 +25,7 @@ namespace QUABEVIK.Libewfcs
         internal long GetChunkStartOffset (SectionPrefix sectionPrefix, int chunkTableIndex) 
         {
             var entry = GetChunkTableEntry (sectionPrefix, chunkTableIndex);
-            var chunkOffset = (int) (entry &= 0x7fffffff);
+            var chunkOffset = entry & 0x7fffffff;
             return chunkOffset;
         }
 
@@ -33,7 +33,7 @@ namespace QUABEVIK.Libewfcs
         internal bool IsCompressedChunk (SectionPrefix sectionPrefix, int chunkTableIndex) 
         {
             var entry = GetChunkTableEntry (sectionPrefix, chunkTableIndex);
-            var isCompressed = (entry & IsComressedMask) != 0;
+            var isCompressed = (entry & IsCompressedMask) != 0;
             return isCompressed;
         }
 

@@ -97,7 +97,7 @@ namespace QUABEVIK.Libewfcs.StreamService {
         public void OptimizedCopyTo(Stream destinationStream) 
         {
             var chunkSize = ewfImageReader.ChunkSize;
-            var bytes = new byte[ewfImageReader.ChunkSize];
+            var bytes = new byte[chunkSize];
 
             var offsetFromChunkStart = (int) (position % chunkSize);
             var numBytesFirstCopy = chunkSize - offsetFromChunkStart;
