@@ -64,7 +64,7 @@ namespace RalvoVik.Classes
         public static bool Mail_Attachment = true;
         public static bool Mail_BCC = true;
         public static bool Mail_CC = true;
-        public static bool Mail_Form = true;
+        public static bool Mail_From = true;
         public static bool Mail_InternetMsgId = true;
         public static bool Mail_SendDateTime = true;
         public static bool Mail_SenderName = true;

@@ -11,10 +11,10 @@ namespace RalvoVik.Classes
         public string AllCount;
         public string MailCount;
         public string ContactCount;
-        public string CalendarCunnt;
+        public string CalendarCount;
         public string TaskCount;
         public string NoteCount;
-        public string jornalCount;
+        public string JournalCount;
         public string FailedCount;
     }
 }

@@ -88,7 +88,7 @@ namespace RalvoVik.Model
         private int m_ConventionIndex = 0;
         public string m_objExportAs = "";
         private string m_NamingConv = null;
-        private string m_NamingConv1 = null;
+        private string m_NamingConvSender = null;
         private string m_FinalFolderPath = null;
         private string m_TempFolderPath = null;
 
@@ -618,14 +618,14 @@ namespace RalvoVik.Model
                 if (Directory.Exists(m_FinalPath))
                 {
                     int counter = 1;
-                    string file12 = Path.GetFileNameWithoutExtension(p_SrcPath);
-                    string checkdir = m_FinalPath + "\\" + file12;
+                    string folderName = Path.GetFileNameWithoutExtension(p_SrcPath);
+                    string checkdir = m_FinalPath + "\\" + folderName;
                     if (Directory.Exists(checkdir))
                     {
                         while (Directory.Exists(checkdir))
                         {
-                            file12 = Path.GetFileNameWithoutExtension(m_MailBoxName);
-                            checkdir = m_FinalPath + "\\" + file12 + "(" + counter + ")";
+                            folderName = Path.GetFileNameWithoutExtension(m_MailBoxName);
+                            checkdir = m_FinalPath + "\\" + folderName + "(" + counter + ")";
                             counter++;
                         }
                     }
@@ -781,11 +781,11 @@ namespace RalvoVik.Model
                 ReportRecordObj.SourcePath = Path.GetDirectoryName(UserInput.SourcePath) + "\\" + m_MailBoxName;
                 ReportRecordObj.Destination = UserInput.DestinationPath + "\\" + Path.GetFileNameWithoutExtension(m_MailBoxName);
                 ReportRecordObj.MailCount = m_MailCnt.ToString();
-                ReportRecordObj.CalendarCunnt = m_CalCount.ToString();
+                ReportRecordObj.CalendarCount = m_CalCount.ToString();
                 ReportRecordObj.ContactCount = m_ConCount.ToString();
                 ReportRecordObj.NoteCount = m_NoteCnt.ToString();
                 ReportRecordObj.TaskCount = m_TaskCnt.ToString();
-                ReportRecordObj.jornalCount = m_JournalCnt.ToString();
+                ReportRecordObj.JournalCount = m_JournalCnt.ToString();
                 ReportRecordObj.FailedCount = m_FailCnt.ToString();
                 ReportRecordObj.AllCount = m_AllItemcnt.ToString();
 
@@ -805,11 +805,11 @@ namespace RalvoVik.Model
                 ReportClass ReportRecordObj = new ReportClass();
                 ReportRecordObj.FolderPath = FolderPath;
                 ReportRecordObj.MailCount = mailcount.ToString();
-                ReportRecordObj.CalendarCunnt = calendarcount.ToString();
+                ReportRecordObj.CalendarCount = calendarcount.ToString();
                 ReportRecordObj.ContactCount = contactcount.ToString();
                 ReportRecordObj.NoteCount = notecount.ToString();
                 ReportRecordObj.TaskCount = taskcnt.ToString();
-                ReportRecordObj.jornalCount = journalcnt.ToString();
+                ReportRecordObj.JournalCount = journalcnt.ToString();
                 ReportRecordObj.FailedCount = failcount.ToString();
                 ReportRecordObj.AllCount = totalcount.ToString();
 
@@ -1026,7 +1026,7 @@ namespace RalvoVik.Model
                 str += toStr;
             }
 
-            if (MessageClass.Mail_Form)
+            if (MessageClass.Mail_From)
             {
                 if (!string.IsNullOrEmpty(p_Mail.SenderEmailAddress))
                 {
@@ -1287,8 +1287,8 @@ namespace RalvoVik.Model
 
                 DestinationFolderPath = DestinationFolderPath.TrimStart('\\');
 
-                int NewMailBox = m_MailBoxName.Length;
-                DestinationFolderPath = DestinationFolderPath.Substring(NewMailBox);
+                int mailBoxNameLength = m_MailBoxName.Length;
+                DestinationFolderPath = DestinationFolderPath.Substring(mailBoxNameLength);
                 DestinationFolderPath = m_strFinalPath + DestinationFolderPath;
 
 
@@ -1412,8 +1412,8 @@ namespace RalvoVik.Model
 
                 DestinationFolderPath = DestinationFolderPath.TrimStart('\\');
 
-                int path = m_MailBoxName.Length;
-                DestinationFolderPath = DestinationFolderPath.Substring(path);
+                int mailBoxNameLength = m_MailBoxName.Length;
+                DestinationFolderPath = DestinationFolderPath.Substring(mailBoxNameLength);
                 DestinationFolderPath = m_strFinalPath + DestinationFolderPath;
 
                 m_iMailCount++;
@@ -1687,8 +1687,8 @@ namespace RalvoVik.Model
 
                 DestinationFolderPath = DestinationFolderPath.TrimStart('\\');
 
-                int NewMailBox = m_MailBoxName.Length;
-                DestinationFolderPath = DestinationFolderPath.Substring(NewMailBox);
+                int mailBoxNameLength = m_MailBoxName.Length;
+                DestinationFolderPath = DestinationFolderPath.Substring(mailBoxNameLength);
                 DestinationFolderPath = m_strFinalPath + DestinationFolderPath;
 
 
@@ -3034,7 +3034,7 @@ namespace RalvoVik.Model
                             string sec = (((Mail)p_MailType).ReceivedDateTime).Second.ToString(); ;
 
                             m_NamingConv = ((Mail)p_MailType).Subject;
-                            m_NamingConv1 = ((Mail)p_MailType).SenderName;
+                            m_NamingConvSender = ((Mail)p_MailType).SenderName;
 
                             switch (m_ConventionIndex)
                             {
@@ -3063,7 +3063,7 @@ namespace RalvoVik.Model
                                         m_NamingConv = ((Mail)p_MailType).SenderName + "_" +
                  year + "_" + month + "_" + day;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = ((Mail)p_MailType).Subject + "_" +
                  year + "_" + month + "_" + day;
@@ -3082,7 +3082,7 @@ namespace RalvoVik.Model
                                         m_NamingConv = day + "_" + month + "_" + year +
                  "_" + ((Mail)p_MailType).SenderName;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = day + "_" + month + "_" + year +
  "_" + ((Mail)p_MailType).Subject;
@@ -3102,7 +3102,7 @@ namespace RalvoVik.Model
                                         m_NamingConv = year + "_" + month + "_" + day +
                "_" + ((Mail)p_MailType).SenderName;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = year + "_" + month + "_" + day +
                "_" + ((Mail)p_MailType).SenderName + "_" +
@@ -3122,7 +3122,7 @@ namespace RalvoVik.Model
                                         m_NamingConv = month + "_" + day + "_" + year +
               "_" + ((Mail)p_MailType).SenderName;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = month + "_" + day + "_" + year +
              "_" + ((Mail)p_MailType).Subject;
@@ -3171,7 +3171,7 @@ namespace RalvoVik.Model
                             string sec = (((AppointmentItem)p_MailType).ReceivedTime).Second.ToString();
 
                             m_NamingConv = ((AppointmentItem)p_MailType).Subject;
-                            m_NamingConv1 = ((AppointmentItem)p_MailType).SenderName;
+                            m_NamingConvSender = ((AppointmentItem)p_MailType).SenderName;
 
                             switch (m_NewConventionIndex)
                             {
@@ -3200,7 +3200,7 @@ namespace RalvoVik.Model
                                         m_NamingConv = ((AppointmentItem)p_MailType).SenderName + "_" +
                  year + "_" + month + "_" + day;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = ((AppointmentItem)p_MailType).Subject + "_" +
 year + "_" + month + "_" + day;
@@ -3219,7 +3219,7 @@ year + "_" + month + "_" + day;
                                         m_NamingConv = day + "_" + month + "_" + year +
                  "_" + ((AppointmentItem)p_MailType).SenderName;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = day + "_" + month + "_" + year +
  "_" + ((AppointmentItem)p_MailType).Subject;
@@ -3238,7 +3238,7 @@ year + "_" + month + "_" + day;
                                         m_NamingConv = year + "_" + month + "_" + day +
                "_" + ((AppointmentItem)p_MailType).SenderName;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = year + "_" + month + "_" + day +
               "_" + ((AppointmentItem)p_MailType).SenderName + "_" +
@@ -3258,7 +3258,7 @@ year + "_" + month + "_" + day;
                                         m_NamingConv = month + "_" + day + "_" + year +
               "_" + ((AppointmentItem)p_MailType).SenderName;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = month + "_" + day + "_" + year +
               "_" + ((AppointmentItem)p_MailType).Subject;
@@ -3309,7 +3309,7 @@ year + "_" + month + "_" + day;
                             string sec = (((JournalItem)p_MailType).ReceivedTime).Second.ToString();
 
                             m_NamingConv = ((JournalItem)p_MailType).Subject;
-                            m_NamingConv1 = ((JournalItem)p_MailType).SenderName;
+                            m_NamingConvSender = ((JournalItem)p_MailType).SenderName;
 
                             switch (m_NewConventionIndex)
                             {
@@ -3338,7 +3338,7 @@ year + "_" + month + "_" + day;
                                         m_NamingConv = ((JournalItem)p_MailType).SenderName + "_" +
                  year + "_" + month + "_" + day;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = ((JournalItem)p_MailType).Subject + "_" +
 year + "_" + month + "_" + day;
@@ -3357,7 +3357,7 @@ year + "_" + month + "_" + day;
                                         m_NamingConv = day + "_" + month + "_" + year +
                  "_" + ((JournalItem)p_MailType).SenderName;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = day + "_" + month + "_" + year +
  "_" + ((JournalItem)p_MailType).Subject;
@@ -3376,7 +3376,7 @@ year + "_" + month + "_" + day;
                                         m_NamingConv = year + "_" + month + "_" + day +
                "_" + ((JournalItem)p_MailType).SenderName;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = year + "_" + month + "_" + day +
               "_" + ((JournalItem)p_MailType).SenderName + "_" +
@@ -3396,7 +3396,7 @@ year + "_" + month + "_" + day;
                                         m_NamingConv = month + "_" + day + "_" + year +
               "_" + ((JournalItem)p_MailType).SenderName;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = month + "_" + day + "_" + year +
              "_" + ((JournalItem)p_MailType).Subject;
@@ -3446,7 +3446,7 @@ year + "_" + month + "_" + day;
                             string sec = (((TaskItem)p_MailType).ReceivedTime).Second.ToString();
 
                             m_NamingConv = ((TaskItem)p_MailType).Subject;
-                            m_NamingConv1 = ((TaskItem)p_MailType).SenderName;
+                            m_NamingConvSender = ((TaskItem)p_MailType).SenderName;
 
                             switch (m_NewConventionIndex)
                             {
@@ -3475,7 +3475,7 @@ year + "_" + month + "_" + day;
                                         m_NamingConv = ((TaskItem)p_MailType).SenderName + "_" +
                  year + "_" + month + "_" + day;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = ((TaskItem)p_MailType).Subject + "_" +
 year + "_" + month + "_" + day;
@@ -3494,7 +3494,7 @@ year + "_" + month + "_" + day;
                                         m_NamingConv = day + "_" + month + "_" + year +
                  "_" + ((TaskItem)p_MailType).SenderName;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = day + "_" + month + "_" + year +
  "_" + ((TaskItem)p_MailType).Subject;
@@ -3513,7 +3513,7 @@ year + "_" + month + "_" + day;
                                         m_NamingConv = year + "_" + month + "_" + day +
                "_" + ((TaskItem)p_MailType).SenderName;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = year + "_" + month + "_" + day +
               "_" + ((TaskItem)p_MailType).SenderName + "_" +
@@ -3533,7 +3533,7 @@ year + "_" + month + "_" + day;
                                         m_NamingConv = month + "_" + day + "_" + year +
               "_" + ((TaskItem)p_MailType).SenderName;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = month + "_" + day + "_" + year +
              "_" + ((TaskItem)p_MailType).Subject;
@@ -3583,7 +3583,7 @@ year + "_" + month + "_" + day;
                             string sec = (((ContactItem)p_MailType).ReceivedTime).Second.ToString();
 
                             m_NamingConv = ((ContactItem)p_MailType).Subject;
-                            m_NamingConv1 = ((ContactItem)p_MailType).SenderName;
+                            m_NamingConvSender = ((ContactItem)p_MailType).SenderName;
 
                             switch (m_ConventionIndex)
                             {
@@ -3612,7 +3612,7 @@ year + "_" + month + "_" + day;
                                         m_NamingConv = ((ContactItem)p_MailType).SenderName + "_" +
                  year + "_" + month + "_" + day;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = ((ContactItem)p_MailType).Subject + "_" +
 year + "_" + month + "_" + day;
@@ -3631,7 +3631,7 @@ year + "_" + month + "_" + day;
                                         m_NamingConv = day + "_" + month + "_" + year +
                  "_" + ((ContactItem)p_MailType).SenderName;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = day + "_" + month + "_" + year +
  "_" + ((ContactItem)p_MailType).Subject;
@@ -3650,7 +3650,7 @@ year + "_" + month + "_" + day;
                                         m_NamingConv = year + "_" + month + "_" + day +
                "_" + ((ContactItem)p_MailType).SenderName;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = year + "_" + month + "_" + day +
               "_" + ((ContactItem)p_MailType).SenderName + "_" +
@@ -3671,7 +3671,7 @@ year + "_" + month + "_" + day;
                                         m_NamingConv = month + "_" + day + "_" + year +
               "_" + ((ContactItem)p_MailType).SenderName;
                                     }
-                                    else if (m_NamingConv1 == "")
+                                    else if (m_NamingConvSender == "")
                                     {
                                         m_NamingConv = month + "_" + day + "_" + year +
              "_" + ((ContactItem)p_MailType).Subject;
@@ -4629,11 +4629,11 @@ year + "_" + month + "_" + day;
             MD5 md = MD5.Create();
             byte[] bytes = Encoding.UTF8.GetBytes(input.ToLower());
 
-            byte[] grabacaArray = md.ComputeHash(bytes);
+            byte[] hashBytes = md.ComputeHash(bytes);
             StringBuilder sb = new StringBuilder();
-            for (int i = 0; i < grabacaArray.Length; i++)
+            for (int i = 0; i < hashBytes.Length; i++)
             {
-                sb.Append(grabacaArray[i].ToString("X2"));
+                sb.Append(hashBytes[i].ToString("X2"));
             }
             return sb.ToString();
         }
@@ -4669,48 +4669,48 @@ year + "_" + month + "_" + day;
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetMaxPstSize()
         {
-            int MaxOutLookpst;
-            int MaxOutLookpst1 = 500;
+            int outlookVersion;
+            int maxPstSize = 500;
             try
             {
                 try
                 {
-                    MaxOutLookpst = GetOutlookVersion();
+                    outlookVersion = GetOutlookVersion();
 
-                    switch (MaxOutLookpst)
+                    switch (outlookVersion)
                     {
                         case 2000: //outlook 2000
-                            MaxOutLookpst1 = 2;
+                            maxPstSize = 2;
                             break;
                         case 2002: //outlook 2002
-                            MaxOutLookpst1 = 2;
+                            maxPstSize = 2;
                             break;
                         case 2003: //outlook 2003
-                            MaxOutLookpst1 = 19;
+                            maxPstSize = 19;
                             break;
                         case 2007: //outlook 2007
-                            MaxOutLookpst1 = 19;
+                            maxPstSize = 19;
                             break;
                         case 2010: //outlook 2010
-                            MaxOutLookpst1 = 45;
+                            maxPstSize = 45;
                             break;
                         case 2013: //outlook 2013
-                            MaxOutLookpst1 = 45;
+                            maxPstSize = 45;
                             break;
                         case 2016: //outlook 2016
-                            MaxOutLookpst1 = 45;
+                            maxPstSize = 45;
                             break;
                         case 2019: //outlook 2019
-                            MaxOutLookpst1 = 50;
+                            maxPstSize = 50;
                             break;
                         case 1000: //no outlook
-                            MaxOutLookpst1 = 500;
+                            maxPstSize = 500;
                             break;
 
                     }
 
-                    MessageClass.OutlookVersion = MaxOutLookpst;
-                    m_objLogFile.Error(" Model.WriterManager ->GetMaxPstSize=====Max Size = " + MaxOutLookpst1);
+                    MessageClass.OutlookVersion = outlookVersion;
+                    m_objLogFile.Error(" Model.WriterManager ->GetMaxPstSize=====Max Size = " + maxPstSize);
                 }
                 catch (Exception e)
                 {
@@ -4720,7 +4720,7 @@ year + "_" + month + "_" + day;
             finally
             {
             }
-            return MaxOutLookpst1;
+            return maxPstSize;
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -4828,14 +4828,14 @@ year + "_" + month + "_" + day;
             string str = null;
             string origVal = null;
 
-            string str1 = null;
+            string folderPath = null;
             bool b = true;
             bool returns = false;
 
             try
             {
-                str1 = ObjFolder.m_folderPath.TrimEnd('\\');
-                str = str1;
+                folderPath = ObjFolder.m_folderPath.TrimEnd('\\');
+                str = folderPath;
 
                 if (MessageClass.FirstName)
                 {
@@ -4909,7 +4909,7 @@ year + "_" + month + "_" + day;
                     }
                 }
 
-                if (str1 == str)
+                if (folderPath == str)
                 {
                     b = false;
                 }
@@ -4948,11 +4948,11 @@ year + "_" + month + "_" + day;
                             }
 
                         }
-                        if (null != str1)
+                        if (null != folderPath)
                         {
-                            if (str1.Contains(","))
+                            if (folderPath.Contains(","))
                             {
-                                str1 = str1.Replace(',', '_');
+                                folderPath = folderPath.Replace(',', '_');
                             }
                         }
                         if (null != ObjContact.Subject)
@@ -5013,13 +5013,13 @@ year + "_" + month + "_" + day;
             int val = 0;
             string str = null;
             string origVal = null;
-            string str1 = null;
+            string folderPath = null;
             bool b = true;
             bool returns = false;
             try
             {
-                str1 = ObjFolder.m_folderPath.TrimEnd('\\');
-                str = str1;
+                folderPath = ObjFolder.m_folderPath.TrimEnd('\\');
+                str = folderPath;
 
                 if (MessageClass.GroupName)
                 {
@@ -5056,7 +5056,7 @@ year + "_" + month + "_" + day;
                 }
 
 
-                if (str == str1)
+                if (str == folderPath)
                 {
                     b = false;
                 }
@@ -5094,11 +5094,11 @@ year + "_" + month + "_" + day;
                             }
 
                         }
-                        if (null != str1)
+                        if (null != folderPath)
                         {
-                            if (str1.Contains(","))
+                            if (folderPath.Contains(","))
                             {
-                                str1 = str1.Replace(',', '_');
+                                folderPath = folderPath.Replace(',', '_');
                             }
                         }
                         MainForm.m_strmwrFile.WriteLine(m_objBatchOSTManager.m_SrcPath + "," + ObjDistList.FolderPath.Replace(',', '_') + "," + (ObjDistList.DLName ?? "").Replace(',', '_'));
@@ -5175,10 +5175,10 @@ year + "_" + month + "_" + day;
                     ReportRow.Add(ReportClassObj.AllCount);
                     ReportRow.Add(ReportClassObj.MailCount);
                     ReportRow.Add(ReportClassObj.ContactCount);
-                    ReportRow.Add(ReportClassObj.CalendarCunnt);
+                    ReportRow.Add(ReportClassObj.CalendarCount);
                     ReportRow.Add(ReportClassObj.TaskCount);
                     ReportRow.Add(ReportClassObj.NoteCount);
-                    ReportRow.Add(ReportClassObj.jornalCount);
+                    ReportRow.Add(ReportClassObj.JournalCount);
                     ReportRow.Add(ReportClassObj.FailedCount);
 
                     CreateCSVIfNotPresent_addData(ref stringBuilder_csv, ReportRow);
@@ -5238,10 +5238,10 @@ year + "_" + month + "_" + day;
                     ReportRow.Add(ReportClassObj.AllCount);
                     ReportRow.Add(ReportClassObj.MailCount);
                     ReportRow.Add(ReportClassObj.ContactCount);
-                    ReportRow.Add(ReportClassObj.CalendarCunnt);
+                    ReportRow.Add(ReportClassObj.CalendarCount);
                     ReportRow.Add(ReportClassObj.TaskCount);
                     ReportRow.Add(ReportClassObj.NoteCount);
-                    ReportRow.Add(ReportClassObj.jornalCount);
+                    ReportRow.Add(ReportClassObj.JournalCount);
                     ReportRow.Add(ReportClassObj.FailedCount);
 
                     CreateCSVIfNotPresent_addData(ref stringBuilder_csv, ReportRow);
