@@ -143,12 +143,10 @@ namespace RalvoVik.Model
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool GetWriter(string p_ExportType, string p_SrcPath, string p_DestPath, bool withoutlook, string p_OutlookProfileName)
         {
-            string FunctionName = "GetWriter";
             m_objExportAs = p_ExportType;
             string WriterDllName = null;
             string WriterFactoryClassName = null;
             string dest_file = null;
-            string FilePath = p_DestPath;
             object[] objParams = new object[1];
             CDT.WriterManager.WriterManager objWriterManager = new CDT.WriterManager.WriterManager();
 
@@ -163,7 +161,7 @@ namespace RalvoVik.Model
 
                 if (p_ExportType == "pst")
                 {
-                    GetClassNameFromWriterXMLFile(p_ExportType.ToString(), out WriterFactoryClassName, out WriterDllName, "");
+                    GetClassNameFromWriterXMLFile(p_ExportType, out WriterFactoryClassName, out WriterDllName, "");
                     if (!withoutlook)
                     {
                         WriterDllName = "PAW.dll";
@@ -259,7 +257,6 @@ namespace RalvoVik.Model
             string WriterDllName = null;
             string WriterFactoryClassName = null;
             string dest_file = null;
-            string FilePath = p_DestPath;
             m_NamingConvention = p_NamingConvention;
             m_ConventionIndex = p_ConventionIndex;
             object[] objParams = new object[1];
@@ -284,9 +281,9 @@ namespace RalvoVik.Model
                 m_objWriterParams = new CreateWriterParams();
 
                 {
-                    GetClassNameFromWriterXMLFile(p_ExportType.ToString(), out WriterFactoryClassName, out WriterDllName, "");
+                    GetClassNameFromWriterXMLFile(p_ExportType, out WriterFactoryClassName, out WriterDllName, "");
                     string foldpath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\" + WriterDllName;
-                    dest_file = p_DestPath; ;
+                    dest_file = p_DestPath;
 
 
                     m_objWriterParams.p_strPath = dest_file;
@@ -703,7 +700,6 @@ namespace RalvoVik.Model
                 Folder p_objFolder = (Folder)p_FldrFound;
                 m_Folder = p_objFolder;
 
-                string path = p_objFolder.m_folderPath;
 
                 if (null == m_MailBoxName)
                     m_MailBoxName = p_objFolder.m_strMailboxName;
@@ -855,7 +851,6 @@ namespace RalvoVik.Model
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ConvertOstToPst(Object p_MailFound)
         {
-            bool IsSuccess = false;
             Folder m_Folder = null;
             Mail m_objMail = (Mail)p_MailFound;
             try
@@ -1005,7 +1000,7 @@ namespace RalvoVik.Model
                 }
                 else
                 {
-                    bodyStr = bodyStr = createMD5Hash(p_Mail.Body.Trim().Replace(" ", string.Empty));
+                    bodyStr = createMD5Hash(p_Mail.Body.Trim().Replace(" ", string.Empty));
                 }
 
                 str += bodyStr;
@@ -1052,14 +1047,14 @@ namespace RalvoVik.Model
             {
                 try
                 {
-                    if (((GenericMessageItem)p_Mail).Attachments != null)
+                    if (p_Mail.Attachments != null)
                     {
-                        if (((GenericMessageItem)p_Mail).Attachments.Count > 0)
+                        if (p_Mail.Attachments.Count > 0)
                         {
-                            str += ((GenericMessageItem)p_Mail).Attachments.Count;
-                            for (int i = 0; ((GenericMessageItem)p_Mail).Attachments.Count > i; i++)
+                            str += p_Mail.Attachments.Count;
+                            for (int i = 0; p_Mail.Attachments.Count > i; i++)
                             {
-                                Attachment at = (Attachment)((GenericMessageItem)p_Mail).Attachments[i];
+                                Attachment at = p_Mail.Attachments[i];
                                 if (!string.IsNullOrEmpty(at.FileName))
                                 {
                                     str += at.FileName + "-";
@@ -1258,10 +1253,8 @@ namespace RalvoVik.Model
 
                 string DestinationFilePath = null;
                 string DestinationFolderPath = null;
-                string ShortFolderPath = null;
                 string DestinationFileNameWithoutExtension = null;
                 Mail objMail = (Mail)p_MailFound;
-                string FilePath = objMail.m_strEMLFilePath;
                 m_TempFolderPath = objMail.m_strFolderPath;
                 Folder objFolder = null;
                 int cnt = 1;
@@ -1538,7 +1531,6 @@ namespace RalvoVik.Model
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetLastCounterFromDestination(string p_FilePath)
         {
-            string FileName = null;
             int NoOfFiles = 0;
             try
             {
@@ -1570,7 +1562,6 @@ namespace RalvoVik.Model
         public string CheckIfFilePathIsLong(string p_FilePath, string p_ShortFolderPath, string f_FileNameFrmNmCn)
         {
             string FunctionName = "CheckIfFilePathIsLong";
-            bool Flag = false;
             try
             {
                 if (p_FilePath.Length > 250)
@@ -1608,7 +1599,6 @@ namespace RalvoVik.Model
         public string CheckIfFilePathIsLongEML(string p_FilePath, string p_ShortFolderPath, string f_FileNameFrmNmCn)
         {
             string FunctionName = "CheckIfFilePathIsLongEML";
-            bool Flag = false;
             try
             {
                 m_PathChanged = false;
@@ -1661,7 +1651,6 @@ namespace RalvoVik.Model
                 string ShortFolderPath = null;
                 string DestinationFileNameWithoutExtension = null;
                 Mail objMail = (Mail)p_MailFound;
-                string FilePath = objMail.m_strEMLFilePath;
                 m_TempFolderPath = objMail.FolderPath;
                 Folder objFolder = null;
                 int cnt = 1;
@@ -1756,7 +1745,6 @@ namespace RalvoVik.Model
         public void EveCalFound(Object p_AppointmentItem)
         {
             string FunctionName = "EveCalFound";
-            bool IsSuccess = false;
             Folder m_Folder = null;
             AppointmentItem objAppointmentItem = (AppointmentItem)p_AppointmentItem;
             try
@@ -1883,14 +1871,14 @@ namespace RalvoVik.Model
             {
                 try
                 {
-                    if (((GenericMessageItem)f_objAppointment).Attachments != null)
+                    if (f_objAppointment.Attachments != null)
                     {
-                        if (((GenericMessageItem)f_objAppointment).Attachments.Count > 0)
+                        if (f_objAppointment.Attachments.Count > 0)
                         {
-                            str += ((GenericMessageItem)f_objAppointment).Attachments.Count;
-                            for (int i = 0; ((GenericMessageItem)f_objAppointment).Attachments.Count > i; i++)
+                            str += f_objAppointment.Attachments.Count;
+                            for (int i = 0; f_objAppointment.Attachments.Count > i; i++)
                             {
-                                Attachment at = (Attachment)((GenericMessageItem)f_objAppointment).Attachments[i];
+                                Attachment at = f_objAppointment.Attachments[i];
                                 if (!string.IsNullOrEmpty(at.FileName))
                                 {
                                     str += at.FileName + "-";
@@ -2039,10 +2027,8 @@ namespace RalvoVik.Model
         public void EveContFound(Object p_ContactItem)
         {
             string FunctionName = "EveContFound";
-            bool IsSuccess = false;
             Folder m_Folder = null;
             ContactItem objContactItem = (ContactItem)p_ContactItem;
-            bool b;
             try
             {
                 string folderPath = objContactItem.FoldePath.Trim('\\');
@@ -2279,7 +2265,6 @@ namespace RalvoVik.Model
         public void EveNoteFound(Object p_NoteItem)
         {
             string FunctionName = "EveNoteFound";
-            bool IsSuccess = false;
             NoteItem objNoteItem = (NoteItem)p_NoteItem;
             Folder m_Folder = null;
             try
@@ -2450,7 +2435,6 @@ namespace RalvoVik.Model
         public void EveJrnlFound(Object p_JrnlItem)
         {
             string FunctionName = "EveJrnlFound";
-            bool IsSuccess = false;
             JournalItem objJrnlItem = (JournalItem)p_JrnlItem;
             Folder m_Folder = null;
             try
@@ -2563,14 +2547,14 @@ namespace RalvoVik.Model
             {
                 try
                 {
-                    if (((GenericMessageItem)f_objJrnlItem).Attachments != null)
+                    if (f_objJrnlItem.Attachments != null)
                     {
-                        if (((GenericMessageItem)f_objJrnlItem).Attachments.Count > 0)
+                        if (f_objJrnlItem.Attachments.Count > 0)
                         {
-                            str += ((GenericMessageItem)f_objJrnlItem).Attachments.Count;
-                            for (int i = 0; ((GenericMessageItem)f_objJrnlItem).Attachments.Count > i; i++)
+                            str += f_objJrnlItem.Attachments.Count;
+                            for (int i = 0; f_objJrnlItem.Attachments.Count > i; i++)
                             {
-                                Attachment at = (Attachment)((GenericMessageItem)f_objJrnlItem).Attachments[i];
+                                Attachment at = f_objJrnlItem.Attachments[i];
                                 if (!string.IsNullOrEmpty(at.FileName))
                                 {
                                     str += at.FileName + "-";
@@ -2684,7 +2668,6 @@ namespace RalvoVik.Model
         public void EveTaskFound(Object p_TaskItem)
         {
             string FunctionName = "EveTaskFound";
-            bool IsSuccess = false;
             TaskItem objTaskItem = (TaskItem)p_TaskItem;
             Folder m_Folder = null;
             try
@@ -2881,14 +2864,14 @@ namespace RalvoVik.Model
             {
                 try
                 {
-                    if (((GenericMessageItem)f_objTaskItem).Attachments != null)
+                    if (f_objTaskItem.Attachments != null)
                     {
-                        if (((GenericMessageItem)f_objTaskItem).Attachments.Count > 0)
+                        if (f_objTaskItem.Attachments.Count > 0)
                         {
-                            str += ((GenericMessageItem)f_objTaskItem).Attachments.Count;
-                            for (int i = 0; ((GenericMessageItem)f_objTaskItem).Attachments.Count > i; i++)
+                            str += f_objTaskItem.Attachments.Count;
+                            for (int i = 0; f_objTaskItem.Attachments.Count > i; i++)
                             {
-                                Attachment at = (Attachment)((GenericMessageItem)f_objTaskItem).Attachments[i];
+                                Attachment at = f_objTaskItem.Attachments[i];
                                 if (!string.IsNullOrEmpty(at.FileName))
                                 {
                                     str += at.FileName + "-";
@@ -2950,10 +2933,8 @@ namespace RalvoVik.Model
         public void EveDistListItemFound(Object p_objDistList)
         {
             string FunctionName = "EveDistListItemFound";
-            bool IsSuccess = false;
             Folder m_Folder = null;
             DistListItem objDistList = (DistListItem)p_objDistList;
-            bool b;
             try
             {
                 string folderPath = objDistList.FolderPath.Trim('\\');
@@ -3029,9 +3010,6 @@ namespace RalvoVik.Model
                             string day = (((Mail)p_MailType).ReceivedDateTime).Day.ToString();
                             string month = (((Mail)p_MailType).ReceivedDateTime).Month.ToString();
                             string year = (((Mail)p_MailType).ReceivedDateTime).Year.ToString();
-                            string hour = (((Mail)p_MailType).ReceivedDateTime).Hour.ToString();
-                            string min = (((Mail)p_MailType).ReceivedDateTime).Minute.ToString();
-                            string sec = (((Mail)p_MailType).ReceivedDateTime).Second.ToString(); ;
 
                             m_NamingConv = ((Mail)p_MailType).Subject;
                             m_NamingConvSender = ((Mail)p_MailType).SenderName;
@@ -3166,9 +3144,6 @@ namespace RalvoVik.Model
                             string day = (((AppointmentItem)p_MailType).ReceivedTime).Day.ToString();
                             string month = (((AppointmentItem)p_MailType).ReceivedTime).Month.ToString();
                             string year = (((AppointmentItem)p_MailType).ReceivedTime).Year.ToString();
-                            string hour = (((AppointmentItem)p_MailType).ReceivedTime).Hour.ToString();
-                            string min = (((AppointmentItem)p_MailType).ReceivedTime).Minute.ToString();
-                            string sec = (((AppointmentItem)p_MailType).ReceivedTime).Second.ToString();
 
                             m_NamingConv = ((AppointmentItem)p_MailType).Subject;
                             m_NamingConvSender = ((AppointmentItem)p_MailType).SenderName;
@@ -3304,9 +3279,6 @@ year + "_" + month + "_" + day;
                             string day = (((JournalItem)p_MailType).ReceivedTime).Day.ToString();
                             string month = (((JournalItem)p_MailType).ReceivedTime).Month.ToString();
                             string year = (((JournalItem)p_MailType).ReceivedTime).Year.ToString();
-                            string hour = (((JournalItem)p_MailType).ReceivedTime).Hour.ToString();
-                            string min = (((JournalItem)p_MailType).ReceivedTime).Minute.ToString();
-                            string sec = (((JournalItem)p_MailType).ReceivedTime).Second.ToString();
 
                             m_NamingConv = ((JournalItem)p_MailType).Subject;
                             m_NamingConvSender = ((JournalItem)p_MailType).SenderName;
@@ -3441,9 +3413,6 @@ year + "_" + month + "_" + day;
                             string day = (((TaskItem)p_MailType).ReceivedTime).Day.ToString();
                             string month = (((TaskItem)p_MailType).ReceivedTime).Month.ToString();
                             string year = (((TaskItem)p_MailType).ReceivedTime).Year.ToString();
-                            string hour = (((TaskItem)p_MailType).ReceivedTime).Hour.ToString();
-                            string min = (((TaskItem)p_MailType).ReceivedTime).Minute.ToString();
-                            string sec = (((TaskItem)p_MailType).ReceivedTime).Second.ToString();
 
                             m_NamingConv = ((TaskItem)p_MailType).Subject;
                             m_NamingConvSender = ((TaskItem)p_MailType).SenderName;
@@ -3578,9 +3547,6 @@ year + "_" + month + "_" + day;
                             string day = (((ContactItem)p_MailType).ReceivedTime).Day.ToString();
                             string month = (((ContactItem)p_MailType).ReceivedTime).Month.ToString();
                             string year = (((ContactItem)p_MailType).ReceivedTime).Year.ToString();
-                            string hour = (((ContactItem)p_MailType).ReceivedTime).Hour.ToString();
-                            string min = (((ContactItem)p_MailType).ReceivedTime).Minute.ToString();
-                            string sec = (((ContactItem)p_MailType).ReceivedTime).Second.ToString();
 
                             m_NamingConv = ((ContactItem)p_MailType).Subject;
                             m_NamingConvSender = ((ContactItem)p_MailType).SenderName;
@@ -3869,7 +3835,6 @@ year + "_" + month + "_" + day;
                 fileNameLen = fileNameLen - pathLen;
                 FileName = FileName.Substring(0, fileNameLen);
                 FinalPath = ShortFolderPath + "\\" + FileName + ".EML";
-                int l = FinalPath.Length;
             }
             catch (Exception ex) { }
             return FinalPath;
@@ -3883,7 +3848,6 @@ year + "_" + month + "_" + day;
             string DestinationFolder = string.Empty;
             string FileNameWithoutExtension = string.Empty;
             string uniqueFileName = string.Empty;
-            string OutFolderPath = string.Empty;
             int counter = 0;
 
             DestinationFilePath = RemoveInvalidCharsFromFilePath(DestinationFilePath);
@@ -3899,7 +3863,6 @@ year + "_" + month + "_" + day;
 
             uniqueFileName = DestinationFolder + "\\" + FileNameWithoutExtension + FileExtension;
 
-            string orgFileName = uniqueFileName;
 
             if (CheckIfFolderIsPresent(uniqueFileName))
             {
@@ -4293,7 +4256,7 @@ year + "_" + month + "_" + day;
                 {
                     if (!string.IsNullOrEmpty(f_objMail.To))
                     {
-                        str += "," + GetEmailIDsSorted(f_objMail.To.ToString().Replace(" ", string.Empty));
+                        str += "," + GetEmailIDsSorted(f_objMail.To.Replace(" ", string.Empty));
                     }
                     else
                         b = false;
@@ -4302,7 +4265,7 @@ year + "_" + month + "_" + day;
                 {
                     if (!string.IsNullOrEmpty(f_objMail.CC))
                     {
-                        str += "," + GetEmailIDsSorted(f_objMail.CC.ToString().Replace(" ", string.Empty));
+                        str += "," + GetEmailIDsSorted(f_objMail.CC.Replace(" ", string.Empty));
                     }
                     else
                         b = false;
@@ -4362,14 +4325,11 @@ year + "_" + month + "_" + day;
         internal bool mergeMailItems(Folder p_ObjRDOFolder, Mail objEmailItem)
         {
             string DestFolderPath;
-            string Source = null;
             bool b = true;
 
             bool returns = false;
             try
             {
-                string appPath = Application.StartupPath + "\\MSG";
-                appPath += "\\Import.msg";
                 string attachDisplayName = "";
 
                 string str = "";
@@ -4452,7 +4412,7 @@ year + "_" + month + "_" + day;
                 {
                     if (!string.IsNullOrEmpty(objEmailItem.To))
                     {
-                        str += "," + GetEmailIDsSorted(objEmailItem.To.ToString().Replace(" ", string.Empty));
+                        str += "," + GetEmailIDsSorted(objEmailItem.To.Replace(" ", string.Empty));
                     }
                 }
 
@@ -4460,7 +4420,7 @@ year + "_" + month + "_" + day;
                 {
                     if (!string.IsNullOrEmpty(objEmailItem.CC))
                     {
-                        str += "," + GetEmailIDsSorted(objEmailItem.CC.ToString().Replace(" ", string.Empty));
+                        str += "," + GetEmailIDsSorted(objEmailItem.CC.Replace(" ", string.Empty));
                     }
                 }
 
@@ -4468,7 +4428,7 @@ year + "_" + month + "_" + day;
                 {
                     if (!string.IsNullOrEmpty(objEmailItem.BCC))
                     {
-                        str += "," + GetEmailIDsSorted(objEmailItem.BCC.ToString().Replace(" ", string.Empty));
+                        str += "," + GetEmailIDsSorted(objEmailItem.BCC.Replace(" ", string.Empty));
                     }
                 }
 
@@ -4507,9 +4467,9 @@ year + "_" + month + "_" + day;
 
                 if (MessageClass.Attachment)
                 {
-                    if (((GenericMessageItem)objEmailItem).Attachments != null)
+                    if (objEmailItem.Attachments != null)
                     {
-                        foreach (Attachment attach in ((GenericMessageItem)objEmailItem).Attachments)
+                        foreach (Attachment attach in objEmailItem.Attachments)
                         {
                             attachDisplayName = attachDisplayName + attach.DisplayName + "-";
 
@@ -4519,7 +4479,7 @@ year + "_" + month + "_" + day;
 
 
                         if (!string.IsNullOrEmpty(attachDisplayName))
-                            str += "," + ((GenericMessageItem)objEmailItem).Attachments.Count + "," + attachDisplayName.Trim();
+                            str += "," + objEmailItem.Attachments.Count + "," + attachDisplayName.Trim();
                                                                                                           
                     }
 
@@ -4539,7 +4499,6 @@ year + "_" + month + "_" + day;
 
                     }
                 }
-                int val = 0;
                 string origVal = str;
                 str = str.Replace("'", "''");
                 str = str.ToLower();
@@ -4559,7 +4518,6 @@ year + "_" + month + "_" + day;
                     try
                     {
                         returns = true;
-                        val = 2;
                         if(null !=m_objBatchOSTManager.m_SrcPath)
                         {
                             if (m_objBatchOSTManager.m_SrcPath.Contains(","))
@@ -4816,7 +4774,6 @@ year + "_" + month + "_" + day;
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal bool mergeContactItems(ContactItem ObjContact, Folder ObjFolder)
         {
-            int val = 0;
             string firstName = null;
             string lastName = null;
             string EmailID;
@@ -4932,14 +4889,12 @@ year + "_" + month + "_" + day;
                         if (b)
                             m_DupItemsDataTable.Rows.Add(dr);
                     }
-                    val = 1;
                 }
                 else
                 {
                     try
                     {
                         returns = true;
-                        val = 2;
                         if (null != m_objBatchOSTManager.m_SrcPath)
                         {
                             if (m_objBatchOSTManager.m_SrcPath.Contains(","))
@@ -5010,7 +4965,6 @@ year + "_" + month + "_" + day;
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal bool mergeDistributionItems(DistListItem ObjDistList, Folder ObjFolder)
         {
-            int val = 0;
             string str = null;
             string origVal = null;
             string folderPath = null;
@@ -5078,14 +5032,12 @@ year + "_" + month + "_" + day;
                         if (b)
                             m_DupItemsDataTable.Rows.Add(dr);
                     }
-                    val = 1;
                 }
                 else
                 {
                     try
                     {
                         returns = true;
-                        val = 2;
                         if (null != m_objBatchOSTManager.m_SrcPath)
                         {
                             if (m_objBatchOSTManager.m_SrcPath.Contains(","))
