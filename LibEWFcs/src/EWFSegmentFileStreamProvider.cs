@@ -25,7 +25,15 @@ namespace QUABEVIK.Libewfcs
             {
                 Close ();
                 var stream = File.OpenRead (segmentName);
-                ewfStreamValidator.ValidateE01Signature (segmentName, stream);
+                try 
+                {
+                    ewfStreamValidator.ValidateE01Signature (segmentName, stream);
+                }
+                catch 
+                {
+                    stream.Dispose ();
+                    throw;
+                }
                 cachedStream = stream;
                 cachedSegmentName = segmentName;
             }

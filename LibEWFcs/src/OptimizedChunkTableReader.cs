@@ -47,6 +47,7 @@ namespace QUABEVIK.Libewfcs
 
             if (sectionPrefix != cachedChunkTablePrefix) 
             {
+                cachedChunkTablePrefix = null;
                 GetChunkTable (ewfSegmentFileReader, sectionPrefix, cachedChunkTableBytes);
                 cachedChunkTablePrefix = sectionPrefix;
             }

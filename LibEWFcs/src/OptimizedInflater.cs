@@ -57,14 +57,15 @@ namespace QUABEVIK.Libewfcs
         {
             inflater.Reset ();
             inflater.SetInput (compressedBytes);
-            Array.Copy (compressedBytes, 0, cachedCompressedBytes, 0, numCompressedBytes);
-            cachedNumCompressedBytes = numCompressedBytes;
+            cachedNumCompressedBytes = -1;
             cachedNumDecompressedBytes = inflater.Inflate (cachedDecompressedBytes, 0, cachedDecompressedBytes.Length);
 
             if (!inflater.IsFinished) 
             {
                 throw new ApplicationException ("Inflater not finished: " + inflater.TotalIn + " in, " + inflater.TotalOut + " out, " + inflater.RemainingInput + " remaining.  Needs input = " + inflater.IsNeedingInput);
             }
+            Array.Copy (compressedBytes, 0, cachedCompressedBytes, 0, numCompressedBytes);
+            cachedNumCompressedBytes = numCompressedBytes;
         }
     }
 }

@@ -144,6 +144,7 @@ namespace LibEWFcs.Tests
             var signatureError = Assert.Throws<EWFIOException>(() => Open(notEwf));
             Assert.Contains("signature", signatureError.Message);
             Assert.Equal(notEwf, signatureError.File);
+            File.Open(notEwf, FileMode.Open, FileAccess.Write).Dispose(); // the refused file is no longer open
 
             var data = MakeData(100000);
             var first = Acquire(data, "none");
@@ -165,6 +166,36 @@ namespace LibEWFcs.Tests
             reader.Close();
 
             Assert.Throws<IOException>(() => Open(Path.Combine(directory, "image")));
+
+            // a broken compressed chunk fails each time it is read
+            var compressed = Acquire(MakeData(200000).Skip(100000).ToArray(), "deflate:best");
+            image = File.ReadAllBytes(compressed);
+            image[SectionOffset(image, "sectors") + 76 + 20] ^= 0xff;
+            File.WriteAllBytes(compressed, image);
+            reader = Open(compressed);
+            Assert.ThrowsAny<Exception>(() => reader.ReadImageBytes(0, buffer, 0, 100));
+            Assert.ThrowsAny<Exception>(() => reader.ReadImageBytes(0, buffer, 0, 100));
+            reader.Close();
+
+            // a broken chunk table in the second segment leaves the first segment's table readable
+            data = MakeData(3 * 1024 * 1024);
+            first = Acquire(data, "none", "-S 1048576");
+            var second = Path.ChangeExtension(first, ".E02");
+            image = File.ReadAllBytes(second);
+            image[SectionOffset(image, "table") + 100 + 1] ^= 0xff;
+            File.WriteAllBytes(second, image);
+            reader = Open(first);
+            Assert.Equal(100, reader.ReadImageBytes(0, buffer, 0, 100));
+            Assert.Throws<EWFIOException>(() => reader.ReadImageBytes(1500000, buffer, 0, 100));
+            Assert.Equal(100, reader.ReadImageBytes(0, buffer, 0, 100));
+            Assert.True(data.Take(100).SequenceEqual(buffer));
+            reader.Close();
+        }
+
+        // The start of the first section of that type in a segment file.
+        private static int SectionOffset(byte[] segment, string type)
+        {
+            return System.Text.Encoding.GetEncoding(28591).GetString(segment).IndexOf(type + "\0\0", StringComparison.Ordinal);
         }
     }
 }
