@@ -112,6 +112,8 @@ namespace RalvoVik.Model
                     m_FolderList.Clear();
                     m_FolderInfo.Clear();
                     m_objWriterManager.resetToZero();
+                    m_objWriterManager.m_MailBoxName = null;
+                    string l_strStatus = "Completed";
 
                     m_objReader = m_objReaderManager.GetReader(m_SrcPath);
                     m_objReader.OnMailBoxFound += Reader_OnMailBoxFound;
@@ -124,14 +126,21 @@ namespace RalvoVik.Model
                     catch (Exception Ex)
                     {
                         m_objLogFile.Error(CLASS_NAME + " ->" + FunctionName + " reading " + m_SrcPath, Ex);
+                        l_strStatus = "Failed";
                     }
                     if (m_strCurrentFolderPath != null)
                         FolderEnded();
 
+                    if (m_objWriterManager.m_MailBoxName == null)
+                    {
+                        // the source could not be read at all: a row for it, no reports
+                        OnForm(() => m_objMainForm.m_gridMailboxes.Rows.Add(Path.GetFileName(m_SrcPath), 0, 0, l_strStatus));
+                        continue;
+                    }
                     m_objWriterManager.AddReportRecord();
                     m_objWriterManager.CreateFolderReport();
                     m_objWriterManager.CreateFailedReport();
-                    SetGridCell(m_objWriterManager.m_MailBoxName, 3, m_bStopped ? "Stopped" : "Completed");
+                    SetGridCell(m_objWriterManager.m_MailBoxName, 3, m_bStopped ? "Stopped" : l_strStatus);
                 }
 
                 m_objWriterManager.CreateReport();

@@ -227,6 +227,7 @@ namespace RalvoVik.Model
             }
             catch (Exception ex)
             {
+                m_objLogFile.Error(CLASS_NAME + " ->GetWriter", ex);
             }
             return m_IsWrtObj;
 
@@ -328,10 +329,10 @@ namespace RalvoVik.Model
             {
                 // Get IWriter object
                 m_IWriterObj = (IWriter)p_WriterManagerObj.GetWriter(p_WriterDllPath, p_WriterFactoryClass, p_objParams);
-                m_IWriterObj.DiskFullContinue = true;
 
                 if (m_IWriterObj != null)
                 {
+                    m_IWriterObj.DiskFullContinue = true;
                     m_IWriterObj.OnExportDriveFull -= new ExportDriveFull(m_IWriterObj_OnExportDriveFull);
                     m_IWriterObj.OnExportDriveFull += new ExportDriveFull(m_IWriterObj_OnExportDriveFull);
 
@@ -758,6 +759,7 @@ namespace RalvoVik.Model
                     }
                     catch (Exception ex)
                     {
+                        m_objLogFile.Error(CLASS_NAME + " ->" + FunctionName, ex);
                     }
 
                 }
@@ -1497,7 +1499,11 @@ namespace RalvoVik.Model
                         }
 
                     }
-
+                    else
+                    {
+                        m_iMailCount--;
+                        m_objLogFile.Error(CLASS_NAME + " ->" + FunctionName, ex);
+                    }
                 }
 
                 m_objBatchOSTManager.updateMailsCount(m_iMailCount, m_MailBoxName);
@@ -4573,6 +4579,7 @@ year + "_" + month + "_" + day;
                 {
                     if (SysUtil.ShowAlert(MessageClass.strAppName, "Please free up drive space and click YES to continue or NO to cancel.", Choice.YesNo, IconType.Error) == DialogResult.No)
                     {
+                        m_objBatchOSTManager.StopProcess();
                     }
                 }
 
@@ -4954,6 +4961,7 @@ year + "_" + month + "_" + day;
                 {
                     if (SysUtil.ShowAlert(MessageClass.strAppTitle, "Please free up drive space and click YES to continue or NO to cancel.", Choice.YesNo, IconType.Error) == DialogResult.No)
                     {
+                        m_objBatchOSTManager.StopProcess();
                     }
                 }
 
@@ -5076,6 +5084,7 @@ year + "_" + month + "_" + day;
                 {
                     if (SysUtil.ShowAlert(MessageClass.strAppTitle, "Please free up drive space and click YES to continue or NO to cancel.", Choice.YesNo, IconType.Error) == DialogResult.No)
                     {
+                        m_objBatchOSTManager.StopProcess();
                     }
                 }
 

@@ -241,11 +241,17 @@ namespace PrinoVexOST_Adv.Tests
             var longSubject = "Hello, " + new string('s', 300);
             var source = WriteStore("Test.ost", (Inbox, new GenericMessageItem[] { NewMail("Short"), NewMail(longSubject) }), (Contacts, new GenericMessageItem[0]));
             var other = WriteStore("Other.pst", (Inbox, new GenericMessageItem[] { NewMail("Other") }));
+            var broken = Path.Combine(directory, "Broken.ost");
+            File.WriteAllText(broken, "not a mailbox");
 
-            Run("PDF", "Join", source, other);
+            Run("PDF", "Join", source, broken, other);
 
+            var rows = form.m_gridMailboxes.Rows.Cast<DataGridViewRow>();
+            Assert.Equal(new object[] { "Test.ost", "Broken.ost", "Other.pst" }, rows.Select(r => r.Cells[0].Value));
+            Assert.Equal(new object[] { "Completed", "Failed", "Completed" }, rows.Select(r => r.Cells[3].Value));
             var reports = Path.Combine(output, "Report");
             var final = File.ReadAllText(Directory.GetFiles(reports, "FinalReport_*.csv").Single()).Split('\r');
+            Assert.Equal(4, final.Length);
             Assert.Equal("Source User,Destination User,TotalSuccessCount,Mail Count,Contact Count,Calendar Count,Task Count,Note Count,Jornal Count,Fail Count,", final[0]);
             Assert.Equal(directory + "\\Test.ost," + output + "\\Test,1,1,0,0,0,0,0,1,", final[1]);
             Assert.Equal(directory + "\\Other.pst," + output + "\\Other,1,1,0,0,0,0,0,0,", final[2]);
