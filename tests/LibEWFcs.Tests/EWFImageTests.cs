@@ -170,7 +170,7 @@ namespace LibEWFcs.Tests
             // a broken compressed chunk fails each time it is read
             var compressed = Acquire(MakeData(200000).Skip(100000).ToArray(), "deflate:best");
             image = File.ReadAllBytes(compressed);
-            image[SectionOffset(image, "sectors") + 76 + 20] ^= 0xff;
+            image[SectionOffset(image, "sectors") + 76 + 20] ^= 0xff; // past the 76-byte section prefix, inside the first chunk
             File.WriteAllBytes(compressed, image);
             reader = Open(compressed);
             Assert.ThrowsAny<Exception>(() => reader.ReadImageBytes(0, buffer, 0, 100));
@@ -182,7 +182,7 @@ namespace LibEWFcs.Tests
             first = Acquire(data, "none", "-S 1048576");
             var second = Path.ChangeExtension(first, ".E02");
             image = File.ReadAllBytes(second);
-            image[SectionOffset(image, "table") + 100 + 1] ^= 0xff;
+            image[SectionOffset(image, "table") + 100 + 1] ^= 0xff; // past the section prefix and table header, in the first entry
             File.WriteAllBytes(second, image);
             reader = Open(first);
             Assert.Equal(100, reader.ReadImageBytes(0, buffer, 0, 100));
